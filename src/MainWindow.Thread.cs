@@ -1,0 +1,345 @@
+using System;
+using System.Data;
+
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using System.ComponentModel;
+using System.IO.Ports;
+using Microsoft.Win32;
+using DevExpress.Xpf.Core;
+
+namespace BatteryMonitor
+{
+    public partial class MainWindow
+    {
+        #region private void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        /// <summary>
+        /// Runs off the UI thread and touches only the serial port and the given frame. Every
+        /// outcome becomes a CommResult, and an empty receive string marks failure.
+        /// </summary>
+        private void BackgroundWorker_DoWork(object sender, DoWorkEventArgs e)
+        {
+            BackgroundWorker worker = sender as BackgroundWorker;
+            //得到参数
+            DataFrame txdFrame = (DataFrame)e.Argument;
+
+            string recStr;
+            try
+            {
+                // Stale bytes from an earlier reply would otherwise be taken as this reply.
+                serialPort1.DiscardInBuffer();//清除接收缓冲
+
+                /*组成发送缓冲区的数据*/
+                string txdStr = txdFrame.ToTxdString();
+                serialPort1.Write(txdStr);//慢设备也可部分发送，接收也类似
+
+                //其间如果close端口将导致读取异常
+                recStr = serialPort1.ReadTo("\r");//丢弃换行符
+                // ReadTo strips the '\r', so it is added back to compare with the sent string and
+                // to give the parser a terminated frame.
+                if (recStr != string.Empty) recStr += "\r";//再加上回车符作为字符串结尾
+                // On a line that echoes what was sent, the request comes back first, so one more
+                // line is read for the real reply.
+                if (recStr == txdStr)//仍然是发送数据
+                {
+                    recStr = serialPort1.ReadTo("\r");
+                    if (recStr != string.Empty) recStr += "\r";
+                }
+                e.Result = new CommResult(txdFrame, recStr, "");
+            }
+
+            catch (TimeoutException)
+            {
+                // An empty receive with an empty message means timeout. Other exceptions carry
+                // their message.
+                recStr = string.Empty;
+                e.Result = new CommResult(txdFrame, recStr, "");
+            }
+            catch (Exception ex)
+            {
+                recStr = string.Empty;
+                e.Result = new CommResult(txdFrame, recStr, ex.Message);
+            }
+            if (worker.CancellationPending)
+            {
+                e.Cancel = true;
+            }
+        }
+        #endregion
+        #region private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        private void BackgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
+        {
+            // On a worker error or a requested break, the port is closed and the link drops,
+            // whatever was received.
+            if (e.Error != null || studioCtrl.LinkStatus == LinkStatusEnum.BREAKING)   //pc机强制关闭调用
+            {
+                //非正常情况下直接关闭端口
+                serialPort1.Close();
+                studioCtrl.LinkStatus = LinkStatusEnum.LINK_OFF;
+                linkStatusStoryBoard.Stop();
+                CommandManager.InvalidateRequerySuggested();
+            }
+            else
+            {
+                if (e.Cancelled)
+                {
+
+                }
+                CommResult rcvResult = (CommResult)e.Result;
+                //接收错误
+                if (rcvResult.RecieveStr == string.Empty)
+                {
+                    if (rcvResult.ErrMsg == string.Empty)//timeout
+                    {
+                 
+                        TreatRecieveError("Timeout", rcvResult.RequestFrame);
+                        BlinkCommStatus(CommunicationStatus.RcvError);
+
+                        // Up to three consecutive timeouts are only counted. The fourth, when no
+                        // progress dialog is open, marks the pack offline and restarts the link.
+                        if (studioCtrl.RcvTimeoutErrCount < 3)
+                            studioCtrl.RcvTimeoutErrCount++;
+                        else if (progressDialog == null)//only for auto flash
+                        {
+                            if (!checkPack.IsChecked.Value
+                                && studioCtrl.CurCommPackIndex >= 0
+                                && studioCtrl.CurCommPackIndex < StudioCtrl.packInfoList.Count)
+                                StudioCtrl.packInfoList[studioCtrl.CurCommPackIndex].PackState = "OFFLINE";
+                            SetDefaultAllDisplayData();
+                            TryBuildLinking(true);
+                        }
+                        SendCommRequest(true);
+                    }
+                    else
+                    {
+                        // Any non-timeout failure ends the link.
+                        studioCtrl.RcvTimeoutErrCount = 0;
+                        serialPort1.Close();
+                        studioCtrl.LinkStatus = LinkStatusEnum.LINK_OFF;
+                        linkStatusStoryBoard.Stop();
+                        CommandManager.InvalidateRequerySuggested();
+                    }
+                    BlinkCommStatus(CommunicationStatus.RcvError);
+                    if (studioCtrl.LogFrameEnable)
+                    {
+                        DataRow newRow = studioCtrl.FrameRecordTable.NewRow();
+                        newRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
+                        newRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+                        newRow["Type"] = rcvResult.RequestFrame.Comment;
+                        if (studioCtrl.IsHexDisplay)
+                        {
+                            newRow["Format"] = "Hex";
+                            newRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
+                        }
+                        else
+                        {
+                            newRow["Format"] = "ASCII";
+                            newRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
+                        }
+                        newRow["Remarks"] = "Request Ok";
+                        studioCtrl.FrameRecordTable.Rows.Add(newRow);
+
+                        DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
+                        newRow1["Direction"] = "Response";
+                        newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                        newRow1["Type"] = "Error";
+                        if (studioCtrl.IsHexDisplay)
+                        {
+                            newRow1["Format"] = "Hex";
+                            newRow1["Data"] = "";
+                        }
+                        else
+                        {
+                            newRow1["Format"] = "ASCII";
+                            newRow1["Data"] = "";
+                        }
+                        newRow1["Remarks"] = "Time Out";
+                        studioCtrl.FrameRecordTable.Rows.Add(newRow1);
+                    }
+                }
+                else //类型正确
+                {
+                    studioCtrl.RcvTimeoutErrCount = 0;
+                    /*根据响应内容构造数据帧*/
+                    try
+                    {
+                        bool isReq = false;
+                        DataFrame rcvFrame = DataFrame.Parse(rcvResult.RecieveStr, isReq);
+                        // The CID2 of a reply is a return code, where nonzero means the device
+                        // rejected the request. It is ignored when the protocol sets
+                        // CP_IgnoreCheckRTN.
+                        if (rcvFrame.CID2 != 0)//下发主机操作同步帧的ACK响应
+                        {
+                            if (!studioCtrl.CP_IgnoreCheckRTN)
+                                throw new Exception(DataFrame.GetReturnMessage(rcvFrame.CID2));
+                        }
+                        //处理接收的内容
+                        TreatRcvFrame(rcvResult.RequestFrame, rcvFrame);
+                        BlinkCommStatus(CommunicationStatus.RcvOk);
+                        if (studioCtrl.LogFrameEnable)
+                        {
+                            DataRow newRow = studioCtrl.FrameRecordTable.NewRow();
+                            newRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
+                            newRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+                            newRow["Type"] = rcvResult.RequestFrame.Comment;
+                            if (studioCtrl.IsHexDisplay)
+                            {
+                                newRow["Format"] = "Hex";
+                                newRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
+                            }
+                            else
+                            {
+                                newRow["Format"] = "ASCII";
+                                newRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
+                            }
+                            newRow["Remarks"] = "Request Ok";
+                            studioCtrl.FrameRecordTable.Rows.Add(newRow);
+
+                            DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
+                            DataFrame acceptFrame = DataFrame.Parse(rcvResult.RecieveStr, false);
+                            newRow1["Direction"] = acceptFrame.Direction.ToString();
+                            newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                            newRow1["Type"] = acceptFrame.Comment;
+                            if (studioCtrl.IsHexDisplay)
+                            {
+                                newRow1["Format"] = "Hex";
+                                newRow1["Data"] = acceptFrame.ToViewHexString();
+                            }
+                            else
+                            {
+                                newRow1["Format"] = "ASCII";
+                                newRow1["Data"] = acceptFrame.ToViewAscString();
+                            }
+                            newRow1["Remarks"] = "Response Ok";
+                            studioCtrl.FrameRecordTable.Rows.Add(newRow1);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        TreatRecieveError(ex.Message, rcvResult.RequestFrame);
+                        BlinkCommStatus(CommunicationStatus.RcvError);
+                        if (studioCtrl.LogFrameEnable)
+                        {
+                            DataRow newRow = studioCtrl.FrameRecordTable.NewRow();
+                            newRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
+                            newRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+                            newRow["Type"] = rcvResult.RequestFrame.Comment;
+                            if (studioCtrl.IsHexDisplay)
+                            {
+                                newRow["Format"] = "Hex";
+                                newRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
+                            }
+                            else
+                            {
+                                newRow["Format"] = "ASCII";
+                                newRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
+                            }
+                            newRow["Remarks"] = "Request Ok";
+                            studioCtrl.FrameRecordTable.Rows.Add(newRow);
+
+                            DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
+                            newRow1["Direction"] = "Response";
+                            newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                            newRow1["Type"] = "Error";
+                            if (studioCtrl.IsHexDisplay)
+                            {
+                                newRow1["Format"] = "Hex";
+                                newRow1["Data"] = "";
+                            }
+                            else
+                            {
+                                newRow1["Format"] = "ASCII";
+                                newRow1["Data"] = "";
+                            }
+                            newRow1["Remarks"] = ex.Message;
+                            studioCtrl.FrameRecordTable.Rows.Add(newRow1);
+                        }
+                    }
+                    // The next frame is sent even when parsing failed, so the polling loop keeps
+                    // going.
+                    SendCommRequest(false);
+                }
+            }
+
+        }
+        #endregion
+
+      
+        /// <summary>
+        /// Sends the next queued frame first. Otherwise, in continuous mode or right after a
+        /// timeout shorter than the read timeout, the next poll goes out at once. Otherwise it
+        /// waits for the refresh timer.
+        /// </summary>
+        void SendCommRequest(bool afterTimeout)
+
+        {
+            if (commReqQueue.Count > 0)
+            {
+                TxdRequestFrame(commReqQueue.Dequeue());
+               
+                
+            }
+            else if (!studioCtrl.AutoFlash || studioCtrl.LinkOff)
+                freshDelayTimer.Stop();
+            else if (afterTimeout && studioCtrl.FreshDuty * 1000 < serialPort1.ReadTimeout
+                    || studioCtrl.FreshMode == RemoteFreshMode.连续 && !teleMeterFresh)
+            {
+                // Alternates state and meter requests, and moves to the next pack after each state
+                // request unless a fixed pack is set.
+                TxdRequestFrame(teleMeterFresh ? ReqTelemeterFrame() : ReqTeleStateFrame());
+                if (!teleMeterFresh)
+                {
+                    if (!checkPack.IsChecked.Value)
+                        studioCtrl.CurCommPackIndex = GetNextPackIndex(studioCtrl.CurCommPackIndex);
+                    else // 当checkpack选中的时候，不连续扫描，保持当前包
+                        studioCtrl.CurCommPackIndex = studioCtrl.CurCommPackIndex;
+                }
+                teleMeterFresh = !teleMeterFresh;
+            }
+            else // 定时交替发送
+            {
+                freshDelayTimer.Stop();
+                freshDelayTimer.Interval = studioCtrl.FreshDutyTimeSpan;
+                freshDelayTimer.Start();
+            }
+        }
+        /// <summary>
+        /// Sends one request per tick and flips the meter/state alternation.
+        /// </summary>
+        void freshDelayTimer_Tick(object sender, EventArgs e)
+        {
+            freshDelayTimer.Stop();
+            DataFrame dataFrame;
+            if (teleMeterFresh)
+            {
+
+                dataFrame = ReqTelemeterFrame();
+
+            }
+            else
+            {
+
+                dataFrame = ReqTeleStateFrame();
+            }
+
+            teleMeterFresh = !teleMeterFresh;
+            TxdRequestFrame(dataFrame);
+
+        }
+        /// <summary>
+        /// A frame arriving while the worker is busy is dropped, not queued.
+        /// </summary>
+        void TxdRequestFrame(DataFrame frame)
+        {
+            if (!backgroundWorker.IsBusy)
+            {
+                backgroundWorker.RunWorkerAsync(frame);
+                BlinkCommStatus(CommunicationStatus.Txd);
+            }
+        }
+
+    }
+}
