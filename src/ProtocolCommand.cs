@@ -1,6 +1,3 @@
-using CMD;
-using LOGDATA;
-
 namespace BatteryMonitor
 {
     /// <summary>

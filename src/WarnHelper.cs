@@ -1,5 +1,3 @@
-using DevExpress.Data.Extensions;
-
 namespace BatteryMonitor
 
 {
