@@ -345,7 +345,7 @@ namespace BatteryMonitor
             if (freshModeStr == (string)Application.Current.Resources["xml_BaseContinuous"])
                 studioCtrl.FreshMode = RemoteFreshMode.连续;
             else
-                studioCtrl.FreshMode = RemoteFreshMode.占空比;
+                studioCtrl.FreshMode = RemoteFreshMode.交错;
             studioCtrl.CP_MeterTmprType = group_node.SelectSingleNode("protocolMeterTmprType").InnerText;
             studioCtrl.CP_ParaTmprType = group_node.SelectSingleNode("protocolParaTmprType").InnerText;
             // These names decide which telemeter items GetExistDigitVar later merges into the

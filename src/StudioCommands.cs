@@ -7,7 +7,7 @@ namespace BatteryMonitor
     /// bindings match by object reference, so every property must keep returning the instance made
     /// in the static constructor.
     /// </summary>
-    class StudioCommands
+    public class StudioCommands
     {
         /// <summary>
         /// Nothing outside the static constructor assigns these fields, and the properties below
