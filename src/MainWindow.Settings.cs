@@ -615,7 +615,7 @@ namespace BatteryMonitor
             scheduleDialog.ShowDialog();
         }
 
-        private void settingButton_ItemClick(object sender, ItemClickEventArgs e)
+        private void settingButton_ItemClick(object sender, System.Windows.RoutedEventArgs e)
         {
             ConfigDialog config = new ConfigDialog();
             config.studioCtrl = studioCtrl;
