@@ -45,7 +45,7 @@ namespace BatteryMonitor
                 OnPropertyChanged(new PropertyChangedEventArgs("VarUnit"));
             }
         }
-        private float varScale;
+        private float varScale = 1;
         public float VarScale
         {
             get { return varScale; }

@@ -1,6 +1,9 @@
 // Stand-in for the DevExpress WPF controls (DevExpress.Xpf.Grid, DevExpress.Xpf.Editors.Settings,
 // DevExpress.Data), which no registry here serves: only the members that BatteryMonitor calls,
 // built on the WPF DataGrid.
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
@@ -14,15 +17,41 @@ namespace DevExpress.Xpf.Grid
         AddNew
     }
 
-    public class GridControl : DataGrid
+    /// <summary>
+    /// A WPF DataGrid inside. It is wrapped rather than derived from, because DataGrid has its own
+    /// AutoGenerateColumns of another type.
+    /// </summary>
+    public class GridControl : ContentControl
     {
+        private readonly DataGrid dataGrid = new DataGrid { AutoGenerateColumns = false, CanUserAddRows = false };
+
+        public GridControl()
+        {
+            Content = dataGrid;
+        }
+
+        public static readonly DependencyProperty ItemsSourceProperty =
+            DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(GridControl),
+                new PropertyMetadata(null, (d, e) => ((GridControl)d).dataGrid.ItemsSource = (IEnumerable)e.NewValue));
+
+        public IEnumerable ItemsSource
+        {
+            get { return (IEnumerable)GetValue(ItemsSourceProperty); }
+            set { SetValue(ItemsSourceProperty, value); }
+        }
+
+        public ObservableCollection<DataGridColumn> Columns
+        {
+            get { return dataGrid.Columns; }
+        }
+
         /// <summary>
         /// None keeps only the columns that the code adds; AddNew makes one per data field.
         /// </summary>
-        public new AutoGenerateColumnsMode AutoGenerateColumns
+        public AutoGenerateColumnsMode AutoGenerateColumns
         {
-            get { return base.AutoGenerateColumns ? AutoGenerateColumnsMode.AddNew : AutoGenerateColumnsMode.None; }
-            set { base.AutoGenerateColumns = value == AutoGenerateColumnsMode.AddNew; }
+            get { return dataGrid.AutoGenerateColumns ? AutoGenerateColumnsMode.AddNew : AutoGenerateColumnsMode.None; }
+            set { dataGrid.AutoGenerateColumns = value == AutoGenerateColumnsMode.AddNew; }
         }
 
         private TableView view;
@@ -32,7 +61,7 @@ namespace DevExpress.Xpf.Grid
             set
             {
                 view = value;
-                IsReadOnly = !value.AllowEditing;
+                dataGrid.IsReadOnly = !value.AllowEditing;
             }
         }
     }
