@@ -140,7 +140,7 @@ namespace BatteryMonitor
             else
                 portsComboBox.SelectedItem = Settings.Default.PortName;
             baudrateComboBox.SelectedItem = Settings.Default.BaudRate;
-            SetPacksCheckState(packsScanFlag);
+            SetPacksCheckState(studioCtrl.PacksScanFlag);
             NonWarnStateVar = new StateVar((string)Application.Current.Resources["DataDefine_NoneWarn"], 0, 0, "Normal", null, null);
             studioCtrl.DispLoopScan = false;
         }
@@ -200,7 +200,7 @@ namespace BatteryMonitor
             else
                 portsComboBox.SelectedItem = Settings.Default.PortName;
             baudrateComboBox.SelectedItem = Settings.Default.BaudRate;
-            SetPacksCheckState(packsScanFlag);
+            SetPacksCheckState(studioCtrl.PacksScanFlag);
             studioCtrl.DispLoopScan = false;
             this.InitDataBinding();
             this.InitCommStatusLedAnimation();
@@ -636,6 +636,9 @@ namespace BatteryMonitor
                 Settings.Default.DataBits = config.dataBits;
                 Settings.Default.StopBits = config.stopBits;
                 Settings.Default.Parity = config.parity;
+                this.serialPort1.DataBits = config.dataBits;
+                this.serialPort1.StopBits = config.stopBits;
+                this.serialPort1.Parity = config.parity;
                 studioCtrl.FreshMode = config.remoteFreshMode;
                 studioCtrl.FreshDuty = config.remoteFreshDuty;
                 studioCtrl.LoopDispDuty = config.loopDispDuty;
