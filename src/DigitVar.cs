@@ -107,8 +107,15 @@ namespace BatteryMonitor
         }
 
         /// <summary>
-        /// Takes raw as two's complement of byteNum bytes. A ℃ value of type "Kelvin" comes in
-        /// tenths of a kelvin, so 2731 is taken off first.
+        /// A ℃ value of type "Kelvin" travels in tenths of a kelvin: 2731 above tenths of a degree.
+        /// </summary>
+        public static int KelvinOffset(string unit, string tmprType)
+        {
+            return unit == "℃" && tmprType == "Kelvin" ? 2731 : 0;
+        }
+
+        /// <summary>
+        /// Takes raw as two's complement of byteNum bytes, less the kelvin offset.
         /// </summary>
         public static int RawToSigned(int raw, int byteNum, string unit, string tmprType)
         {
@@ -116,9 +123,7 @@ namespace BatteryMonitor
             int value = raw;
             if (bits < 32 && (raw & (1 << (bits - 1))) != 0)
                 value = raw - (1 << bits);
-            if (unit == "℃" && tmprType == "Kelvin")
-                value -= 2731;
-            return value;
+            return value - KelvinOffset(unit, tmprType);
         }
 
         public void ConvertFill(int raw, string tmprType)

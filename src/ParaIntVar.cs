@@ -137,10 +137,7 @@ namespace BatteryMonitor
         /// </summary>
         public int ConvertBack(string tmprType)
         {
-            int raw = (int)Math.Round(VarValue / VarScale, MidpointRounding.AwayFromZero);
-            if (VarUnit == "℃" && tmprType == "Kelvin")
-                raw += 2731;
-            return raw;
+            return (int)Math.Round(VarValue / VarScale, MidpointRounding.AwayFromZero) + DigitVar.KelvinOffset(VarUnit, tmprType);
         }
 
         #region IDataErrorInfo
