@@ -271,8 +271,8 @@ namespace BatteryMonitor
             e.CanExecute = (studioCtrl.LinkOn || studioCtrl.Linking) && !studioCtrl.Breaking;
         }
         /// <summary>
-        /// Display data is cleared at once. The port itself closes when the pending request
-        /// completes.
+        /// Display data is cleared at once. With no request pending the port closes here,
+        /// otherwise when the pending request completes.
         /// </summary>
         private void BreakLink_Executed(object sender, ExecutedRoutedEventArgs e)
         {
@@ -282,6 +282,13 @@ namespace BatteryMonitor
             realRecordDataTable.Rows.Clear();
             studioCtrl.DigitRecordCount = 0;
             backgroundWorker.CancelAsync();
+            if (!backgroundWorker.IsBusy)
+            {
+                serialPort1.Close();
+                studioCtrl.LinkStatus = LinkStatusEnum.LINK_OFF;
+                linkStatusStoryBoard.Stop();
+                CommandManager.InvalidateRequerySuggested();
+            }
         }
 
         private void ManualFlash_CanExecute(object sender, CanExecuteRoutedEventArgs e)

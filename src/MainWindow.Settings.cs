@@ -141,6 +141,7 @@ namespace BatteryMonitor
                 portsComboBox.SelectedItem = Settings.Default.PortName;
             baudrateComboBox.SelectedItem = Settings.Default.BaudRate;
             SetPacksCheckState(studioCtrl.PacksScanFlag);
+            studioCtrl.TotalPackCnt = Enumerable.Range(1, 20).Count(n => (studioCtrl.PacksScanFlag & (1u << n)) != 0);
             NonWarnStateVar = new StateVar((string)Application.Current.Resources["DataDefine_NoneWarn"], 0, 0, "Normal", null, null);
             studioCtrl.DispLoopScan = false;
         }
@@ -201,6 +202,7 @@ namespace BatteryMonitor
                 portsComboBox.SelectedItem = Settings.Default.PortName;
             baudrateComboBox.SelectedItem = Settings.Default.BaudRate;
             SetPacksCheckState(studioCtrl.PacksScanFlag);
+            studioCtrl.TotalPackCnt = Enumerable.Range(1, 20).Count(n => (studioCtrl.PacksScanFlag & (1u << n)) != 0);
             studioCtrl.DispLoopScan = false;
             this.InitDataBinding();
             this.InitCommStatusLedAnimation();
@@ -399,10 +401,6 @@ namespace BatteryMonitor
                 if (scanDutyCount >= studioCtrl.LoopDispDuty)
                 {
                     studioCtrl.CurCommPackIndex = GetNextPackIndex(studioCtrl.CurDispPackIndex);
-                    scanDutyCount = 0;
-                }
-                else
-                {
                     scanDutyCount = 0;
                 }
             }
