@@ -625,7 +625,7 @@ namespace BatteryMonitor
             config.remoteFreshMode = studioCtrl.FreshMode;
             config.remoteFreshDuty = studioCtrl.FreshDuty;
             config.loopDispDuty = studioCtrl.LoopDispDuty;
-            config.packsScanFlag = studioCtrl.PacksScanFlag;
+            config.packsScanFlag = studioCtrl.PacksScanFlag >> 1;
 
             if (config.ShowDialog() == true)
             {
@@ -640,10 +640,13 @@ namespace BatteryMonitor
                 studioCtrl.FreshMode = config.remoteFreshMode;
                 studioCtrl.FreshDuty = config.remoteFreshDuty;
                 studioCtrl.LoopDispDuty = config.loopDispDuty;
-                studioCtrl.PacksScanFlag = config.packsScanFlag;
+                studioCtrl.PacksScanFlag = config.packsScanFlag << 1;
                 Settings.Default.PacksFlag = studioCtrl.PacksScanFlag;
                 Settings.Default.LoopDispDuty = studioCtrl.LoopDispDuty;
                 studioCtrl.TotalPackCnt = config.totalPackCnt;
+                SetPacksCheckState(studioCtrl.PacksScanFlag);
+                portsComboBox.SelectedItem = config.port;
+                baudrateComboBox.SelectedItem = config.baudRate;
             }
         }
 
@@ -1144,6 +1147,9 @@ namespace BatteryMonitor
             cellMinVoltDigit.VarName = (string)Application.Current.Resources["MainForm_MinCellVolt"];
             studioCtrl.MaxVoltCellHeader = (string)Application.Current.Resources["BackGround_MaxVolt"];
             studioCtrl.MinVoltCellHeader = (string)Application.Current.Resources["BackGround_MinVolt"];
+            InitRealTimeRecordDataTable();
+            realRecordDataTable.Rows.Clear();
+            InitHitstoryWarnDataTable();
 
             Properties.Settings.Default.Language = I18N.CurrentLanguage;
 
@@ -1160,6 +1166,9 @@ namespace BatteryMonitor
             cellMinVoltDigit.VarName = (string)Application.Current.Resources["MainForm_MinCellVolt"];
             studioCtrl.MaxVoltCellHeader = (string)Application.Current.Resources["BackGround_MaxVolt"];
             studioCtrl.MinVoltCellHeader = (string)Application.Current.Resources["BackGround_MinVolt"];
+            InitRealTimeRecordDataTable();
+            realRecordDataTable.Rows.Clear();
+            InitHitstoryWarnDataTable();
 
             Properties.Settings.Default.Language = I18N.CurrentLanguage;
 
