@@ -127,9 +127,13 @@ namespace BatteryMonitor
             }
         }
 
+        /// <summary>
+        /// Raw is two's complement only when MinValue is below 0; otherwise it is unsigned.
+        /// </summary>
         public void ConvertFill(int raw, string tmprType)
         {
-            VarValue = DigitVar.RawToSigned(raw, VarByteNum, VarUnit, tmprType) * VarScale;
+            int value = MinValue < 0 ? DigitVar.RawToSigned(raw, VarByteNum, VarUnit, tmprType) : raw - DigitVar.KelvinOffset(VarUnit, tmprType);
+            VarValue = value * VarScale;
         }
 
         /// <summary>

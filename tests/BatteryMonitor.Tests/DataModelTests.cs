@@ -55,6 +55,11 @@ namespace BatteryMonitor.Tests
             current.ConvertFill(0xEC78, "Kelvin");
             Assert.Equal(-50.00m, current.VarValue);
             Assert.Equal(-5000, current.ConvertBack("Kelvin"));
+
+            ParaIntVar sleepDelay = new ParaIntVar("Sleep Delay", "min", 1, 1m, 0x0F, 1, 255, 0);
+            sleepDelay.ConvertFill(200, "Kelvin");
+            Assert.Equal(200m, sleepDelay.VarValue);
+            Assert.Equal(200, sleepDelay.ConvertBack("Kelvin"));
         }
 
         [Fact]
