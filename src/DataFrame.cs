@@ -113,9 +113,10 @@ namespace BatteryMonitor
         #region 解析
         /// <summary>
         /// Checks SOI, EOI, the hex digits, LENID against INFO, LCHKSUM and CHKSUM, and throws
-        /// with a plain message on the first fault.
+        /// with a plain message on the first fault. With ignoreCheckLEN, LENID and LCHKSUM are not
+        /// checked and DATA_INFO holds the INFO digits that the line carries.
         /// </summary>
-        public static DataFrame Parse(string line, bool isReq)
+        public static DataFrame Parse(string line, bool isReq, bool ignoreCheckLEN = false)
         {
             if (string.IsNullOrEmpty(line) || line[0] != SOI)
                 throw new Exception("SOI error");
@@ -139,14 +140,14 @@ namespace BatteryMonitor
             frame.CID2 = Convert.ToByte(body.Substring(6, 2), 16);
             int length = Convert.ToInt32(body.Substring(8, 4), 16);
             frame.LENGTH = length & 0xFFF;
-            if (frame.LENGTH != body.Length - 12 || frame.LENGTH % 2 != 0)
+            if (!ignoreCheckLEN && (frame.LENGTH != body.Length - 12 || frame.LENGTH % 2 != 0))
                 throw new Exception("LENGTH error");
-            if ((length >> 12) != LengthCheckSum(frame.LENGTH))
+            if (!ignoreCheckLEN && (length >> 12) != LengthCheckSum(frame.LENGTH))
                 throw new Exception("LCHKSUM error");
             if (Convert.ToInt32(hex.Substring(hex.Length - 4), 16) != CheckSum(body))
                 throw new Exception("CHKSUM error");
 
-            frame.DATA_INFO = new byte[frame.LENGTH / 2];
+            frame.DATA_INFO = new byte[(ignoreCheckLEN ? body.Length - 12 : frame.LENGTH) / 2];
             for (int i = 0; i < frame.DATA_INFO.Length; i++)
                 frame.DATA_INFO[i] = Convert.ToByte(body.Substring(12 + 2 * i, 2), 16);
             frame.Direction = isReq ? FrameDirection.Request : FrameDirection.Response;

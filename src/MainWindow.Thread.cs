@@ -167,7 +167,7 @@ namespace BatteryMonitor
                     try
                     {
                         bool isReq = false;
-                        DataFrame rcvFrame = DataFrame.Parse(rcvResult.RecieveStr, isReq);
+                        DataFrame rcvFrame = DataFrame.Parse(rcvResult.RecieveStr, isReq, studioCtrl.CP_IgnoreCheckLEN);
                         // The CID2 of a reply is a return code, where nonzero means the device
                         // rejected the request. It is ignored when the protocol sets
                         // CP_IgnoreCheckRTN.
@@ -199,7 +199,7 @@ namespace BatteryMonitor
                             studioCtrl.FrameRecordTable.Rows.Add(newRow);
 
                             DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
-                            DataFrame acceptFrame = DataFrame.Parse(rcvResult.RecieveStr, false);
+                            DataFrame acceptFrame = DataFrame.Parse(rcvResult.RecieveStr, false, studioCtrl.CP_IgnoreCheckLEN);
                             newRow1["Direction"] = acceptFrame.Direction.ToString();
                             newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
                             newRow1["Type"] = acceptFrame.Comment;

@@ -65,6 +65,19 @@ namespace BatteryMonitor.Tests
         }
 
         [Fact]
+        public void IgnoreCheckLenReadsTheInfoALineCarries()
+        {
+            // LENGTH 0000 while INFO holds 01 2C, as a device that leaves LENGTH empty sends it.
+            const string line = "~200146000000012CFCDD\r";
+            Exception ex = Assert.ThrowsAny<Exception>(() => DataFrame.Parse(line, false));
+            Assert.StartsWith("LENGTH", ex.Message);
+
+            DataFrame frame = DataFrame.Parse(line, false, true);
+            Assert.Equal(2, frame.DATA_INFO.Length);
+            Assert.Equal(300, frame.GetIntData(0, 2));
+        }
+
+        [Fact]
         public void ReadersPastInfoThrowWhileTextDataStops()
         {
             DataFrame frame = DataFrame.Parse(Reply, false);
