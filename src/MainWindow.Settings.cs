@@ -53,7 +53,7 @@ namespace BatteryMonitor
             }
             else if (File.Exists(fileName))
             {
-                I18N.CurrentLanguage = protocolFileName.ToLower().Substring(protocolFileName.Length - 6, 2);
+                I18N.CurrentLanguage = fileName.ToLower().Substring(fileName.Length - 6, 2);
                 ProtocolFileTreatMain(fileName);
             }
             else
@@ -157,11 +157,6 @@ namespace BatteryMonitor
             this.Title = studioCtrl.SoftWareName;
             this.MinWidth = Settings.Default.MainWinWidth;
             this.MinHeight = Settings.Default.MainWinHeight;
-            List<KeyValuePair<string, string>> updateValueList = new List<KeyValuePair<string, string>>();
-            updateValueList.Add(new KeyValuePair<string, string>("UserName", "admin"));
-            updateValueList.Add(new KeyValuePair<string, string>("Password", "admin"));
-            updateValueList.Add(new KeyValuePair<string, string>("SnLogin", "888888"));
-            StudioCtrl.UpdateAppSetting(updateValueList);
 
             studioCtrl.reqDispPackIndex = 0;
             studioCtrl.CurDispPackIndex = 0;
