@@ -199,6 +199,7 @@ namespace BatteryMonitor
                 catch (IOException)
                 {
                     string msgInfo0 = string.Format((string)System.Windows.Application.Current.Resources["CommandEntity_PortInvalid"], serialPort1.PortName);
+                    System.Windows.MessageBox.Show(msgInfo0, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
             }

@@ -156,7 +156,7 @@ namespace BatteryMonitor
                             newRow1["Format"] = "ASCII";
                             newRow1["Data"] = "";
                         }
-                        newRow1["Remarks"] = "Time Out";
+                        newRow1["Remarks"] = rcvResult.ErrMsg == string.Empty ? "Time Out" : rcvResult.ErrMsg;
                         studioCtrl.FrameRecordTable.Rows.Add(newRow1);
                     }
                 }

@@ -299,10 +299,10 @@ namespace BatteryMonitor
                         StudioCtrl.packInfoList[pkAdr].AvrCellVolt = cellAvrVoltDigit.VarValue;
                         StudioCtrl.packInfoList[pkAdr].MaxCellVolt = cellMaxVoltDigit.VarValue;
                         StudioCtrl.packInfoList[pkAdr].MinCellVolt = cellMinVoltDigit.VarValue;
-                        // The cell number is read after the last "C" of the header, so the header
-                        // must end with "C" and a number.
-                        StudioCtrl.packInfoList[pkAdr].MaxCellVoltIndex = int.Parse(studioCtrl.MaxVoltCellHeader.Substring(studioCtrl.MaxVoltCellHeader.LastIndexOf("C") + 1));
-                        StudioCtrl.packInfoList[pkAdr].MinCellVoltIndex = int.Parse(studioCtrl.MinVoltCellHeader.Substring(studioCtrl.MinVoltCellHeader.LastIndexOf("C") + 1));
+                        // The cell number is read after the last "C" of the header. A header
+                        // without a cell number (no voltage data) gives 0.
+                        StudioCtrl.packInfoList[pkAdr].MaxCellVoltIndex = int.TryParse(studioCtrl.MaxVoltCellHeader.Substring(studioCtrl.MaxVoltCellHeader.LastIndexOf("C") + 1), out int maxCellIndex) ? maxCellIndex : 0;
+                        StudioCtrl.packInfoList[pkAdr].MinCellVoltIndex = int.TryParse(studioCtrl.MinVoltCellHeader.Substring(studioCtrl.MinVoltCellHeader.LastIndexOf("C") + 1), out int minCellIndex) ? minCellIndex : 0;
                     }
                 }
                 if (studioCtrl.DigitReocrding)
@@ -806,7 +806,7 @@ namespace BatteryMonitor
                 MinVoltCellHeaderPX = string.Format((string)Application.Current.Resources["BackGround_MinVolt"] + "C{0}", minIndex + 1);
             cellMaxVoltDigitPX.VarValue = maxVol;
             cellMinVoltDigitPX.VarValue = minVol;
-            cellAvrVoltDigitPX.VarValue = avgVol / rcvCellNum;
+            cellAvrVoltDigitPX.VarValue = avgVol / Math.Min(rcvCellNum, cellList.Count);
         }
         #endregion
         #region private void ExtractTeleMeterData(List<DigitVar> teleMeterList, int start, int meterNum,...)
@@ -831,8 +831,8 @@ namespace BatteryMonitor
             {
                 for (int i = rcvNum; i < meterNum; i++)
                 {
-                    teleMeterList[i].VarValue = 0;
-                    teleMeterList[i].VarPromptStatus = "NormalOff";
+                    teleMeterList[start + i].VarValue = 0;
+                    teleMeterList[start + i].VarPromptStatus = "NormalOff";
                 }
             }
         }

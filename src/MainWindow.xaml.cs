@@ -267,8 +267,10 @@ namespace BatteryMonitor
                 // before parsing starts.
                 StudioCtrl.packInfoList.Clear();
                 XmlDocument xmlDoc = new XmlDocument();
-                // XmlDocument decodes through the given reader, so the file is read as UTF-8.
-                xmlDoc.Load(new StreamReader(new FileStream(fileName, FileMode.Open), Encoding.UTF8));
+                // XmlDocument decodes through the given reader, so the file is read as UTF-8. The
+                // reader closes the file once it is loaded.
+                using (StreamReader reader = new StreamReader(new FileStream(fileName, FileMode.Open), Encoding.UTF8))
+                    xmlDoc.Load(reader);
                 //第一步 加载模块的基础信息
                 XmlElement xmlRoot = xmlDoc.DocumentElement;
                 // A missing filetype node makes InnerText throw. That ends up in the catch just
