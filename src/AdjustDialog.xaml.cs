@@ -66,7 +66,7 @@ namespace BatteryMonitor
             // 让单元格显示值更新
             adjustDataGrid.CommitEdit();
 
-            ParaIntVar adjustVar = (ParaIntVar)adjustDataGrid.SelectedItem;
+            ParaIntVar adjustVar = (ParaIntVar)adjustDataGrid.Items[(int)e.Parameter];
             DataFrame reqframe = ReqAdjustFrame(adjustVar);
 
             // The prompt is raised only when a send handler is subscribed.

@@ -103,8 +103,10 @@ namespace BatteryMonitor
 
                         for (int j = 0; j < recordTable.Columns.Count; j++)
                         {
-                            // Each cell is written as its ToString() text followed by a tab.
-                            sbRow.Append(studioCtrl.FrameRecordTable.Rows[i][j].ToString() + "\t");
+                            // Each cell is written as its ToString() text followed by a tab. Cells
+                            // of "保留" columns are left out, as in the header line.
+                            if (studioCtrl.FrameRecordTable.Columns[j].Caption != "保留")
+                                sbRow.Append(studioCtrl.FrameRecordTable.Rows[i][j].ToString() + "\t");
                         }
 
                         stream.WriteLine(sbRow.ToString());

@@ -26,8 +26,8 @@ namespace BatteryMonitor
 		public DataTable historyRecordDataTable;
 
 		/// <summary>
-		/// This event must have a subscriber before the window closes, because both close paths
-		/// raise it without a null check.
+		/// This event must have a subscriber before the window closes, because the Closing
+		/// handler raises it without a null check.
 		/// </summary>
 		public event infoevent requestHistoryWarnEvent;
 
@@ -58,9 +58,7 @@ namespace BatteryMonitor
 
 		private void CloseButton_ItemClick(object sender, ItemClickEventArgs e)
 		{
-			requestHistoryWarnEvent(this, new RequestHistoryWarnEventArgs(RequestHistoryWarnType.Closing));
-			// Close() also runs DXWindow_Closing, so the owner receives Closing once above and
-			// once more from there.
+			// Close() runs DXWindow_Closing, which tells the owner.
 			this.Close();
 		}
 

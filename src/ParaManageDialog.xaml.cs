@@ -62,7 +62,7 @@ namespace BatteryMonitor
         }
         private void SetTitle(string postMsg)
         {
-            Title = (string)Application.Current.Resources["ParaManageForm_Title"];
+            Title = (string)Application.Current.Resources["ParaManageForm_Title"] + " - " + postMsg;
         }
         /// <summary>
         /// 发送参数设置帧
@@ -77,7 +77,7 @@ namespace BatteryMonitor
             {
                 string tabItemName = (e.Parameter as String);
                 // Every send needs a live link, loaded parameters and administrator rights. The
-                // bit tab also needs a selected item.
+                // bit and parameters tabs also need a selected item.
                 bool preCondition = studioCtrl.LinkOn && studioCtrl.ParamLoaded && studioCtrl.Administor;
                 if (tabItemName=="BitPara")
                 {
@@ -89,7 +89,7 @@ namespace BatteryMonitor
                 }
                 else
                 {
-                    if (intParaDataGrid != null) e.CanExecute = preCondition;
+                    if (intParaDataGrid != null) e.CanExecute = preCondition && intParaDataGrid.SelectedItem != null;
                     else e.CanExecute = false;
                 }
             }
@@ -112,8 +112,6 @@ namespace BatteryMonitor
             }
             else
             {
-                // The parameters tab does not require a selection in CanExecute, so a row must be
-                // selected here for SetIntParamFrame to have a parameter.
                 ParaIntVar para = intParaDataGrid.SelectedItem as ParaIntVar;
                 sendFrame = SetIntParamFrame(para);
             }

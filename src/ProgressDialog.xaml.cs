@@ -132,6 +132,13 @@ namespace BatteryMonitor
             this.Close();
         }
 
+        private void splashWindow_Closed(object sender, EventArgs e)
+        {
+            // However the window closes, the timer stops ticking with it. It is null when the
+            // window closes before it has loaded.
+            ReSendTimer?.Dispose();
+        }
+
         private void splashWindow_Loaded(object sender, RoutedEventArgs e)
         {
             ReSendTimer = new System.Threading.Timer((_) =>
@@ -141,8 +148,9 @@ namespace BatteryMonitor
                     if (isHistory)
                     {
                         // In history mode the first tick reports success and no timeout is ever
-                        // counted.
-                        Result = true;
+                        // counted. Result may close the window, so it is set through the
+                        // dispatcher.
+                        Dispatcher.BeginInvoke(new Action(() => Result = true));
                         return;
                     }
                     sendCountNow++;     //重发计时

@@ -58,7 +58,6 @@ namespace BatteryMonitor
         {
             if (StartCheckbox.IsChecked.Value)
             {
-                StartCheckbox.Content = (string)Application.Current.Resources["ScheduleForm_Start"];
                 string msg = string.Empty;
                 // Both checks run so that one message can report both errors at once.
                 if (StartTime >= EndTime)
@@ -68,8 +67,13 @@ namespace BatteryMonitor
                 if (msg != string.Empty)
                 {
                     MessageBox.Show(msg, (string)Application.Current.Resources["ScheduleForm_DataError"], MessageBoxButton.OK, MessageBoxImage.Error);
+                    // Nothing was sent, so the box is unchecked again without sending a stop.
+                    StartCheckbox.CheckedChanged -= BarCheckItem_CheckedChanged;
+                    StartCheckbox.IsChecked = false;
+                    StartCheckbox.CheckedChanged += BarCheckItem_CheckedChanged;
                     return;
                 }
+                StartCheckbox.Content = (string)Application.Current.Resources["ScheduleForm_Start"];
                 DataFrame dataframe = ReqStartScheduleRecordFrame(StartTime, EndTime, DutySeconds);
                 // Neither event is checked for null, so both must be subscribed before the
                 // checkbox is toggled.

@@ -3,6 +3,7 @@ using Microsoft.VisualBasic;
 using System;
 using System.Configuration;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -179,15 +180,21 @@ namespace BatteryMonitor
             {
                 // Only the board number drives the QR image. The battery box never updates it.
                 Bitmap bitmap = Generate1(SNTxb.Text, 200, 200);
-                BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(),
+                IntPtr hBitmap = bitmap.GetHbitmap();
+                BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
                     IntPtr.Zero,
                     Int32Rect.Empty,
                     BitmapSizeOptions.FromEmptyOptions());
+                // WPF holds its own copy, so the GDI handle and the Bitmap are released.
+                DeleteObject(hBitmap);
+                bitmap.Dispose();
 
                 Qrcode.Source = bitmapSource;
 
             }
         }
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         private void ScanFlagCheck_Checked(object sender, RoutedEventArgs e)
         {
@@ -213,6 +220,7 @@ namespace BatteryMonitor
                     MessageBox.Show((string)Application.Current.Resources["SnSettingForm_BatSnTooLong"],
                         (string)Application.Current.Resources["SnSettingForm_SnTips"],
                         MessageBoxButton.OK, MessageBoxImage.Warning);
+                    return;
                 }
                 DataFrame pack = SetBatSn(BatSNTxb.Text);
                 if (requestSendEvent != null)

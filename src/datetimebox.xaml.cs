@@ -46,8 +46,8 @@ namespace BatteryMonitor
             }
         }
         /// <summary>
-        /// The six component fields stay 0 until Time is first changed, because the registered
-        /// default value does not run OnTimeChanged.
+        /// The registered default value does not run OnTimeChanged, so the constructor fills the
+        /// six component fields from the default Time.
         /// </summary>
         private int year;
         public int Year
@@ -60,8 +60,9 @@ namespace BatteryMonitor
             {
                 year = value;
                 // Every component setter rebuilds Time from all six fields, so together they must
-                // form a valid date. For example, Day 31 with Month 2 makes the DateTime
-                // constructor throw ArgumentOutOfRangeException.
+                // form a valid date. A year or month change moves the day back to the last day of
+                // a shorter month, for example Day 31 with Month 2 gives Day 28 or 29.
+                day = Math.Min(day, DateTime.DaysInMonth(year, month));
                 Time = new DateTime(year, month, day, hour, minute, second);
                 OnMultiPropertyChanged(new String[] { "Year", "Time" });
             }
@@ -76,6 +77,7 @@ namespace BatteryMonitor
             set
             {
                 month = value;
+                day = Math.Min(day, DateTime.DaysInMonth(year, month));
                 Time = new DateTime(year, month, day, hour, minute, second);
                 OnMultiPropertyChanged(new String[] { "Month", "Time" });
             }
@@ -204,6 +206,7 @@ namespace BatteryMonitor
         public DateTimeBox()
         {
             InitializeComponent();
+            OnTimeChanged(this, new DependencyPropertyChangedEventArgs(TimeProperty, Time, Time));
         }
     }
 }
