@@ -38,7 +38,7 @@ namespace BatteryMonitor
         }
 
         // 遥调
-        private void SendTeleAdjust_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+        private void SendTeleAdjust_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             if (e.Parameter == null)
             {
@@ -53,7 +53,7 @@ namespace BatteryMonitor
             // A row whose value cell fails validation cannot be sent.
             if (adjustDataGrid != null && !CommonFun.DataGridRowHasError(adjustDataGrid, rowIndex))
             {
-                e.CanExecute = studioCtrl.LinkOn && studioCtrl.Administor;
+                e.CanExecute = studioCtrl.LinkOn && studioCtrl.Administrator;
             }
             else
             {
@@ -61,7 +61,7 @@ namespace BatteryMonitor
             }
         }
 
-        private void SendTeleAdjust_Excecuted(object sender, ExecutedRoutedEventArgs e)
+        private void SendTeleAdjust_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             // 让单元格显示值更新
             adjustDataGrid.CommitEdit();
@@ -104,7 +104,7 @@ namespace BatteryMonitor
         {
             if (studioCtrl != null)
             {
-                e.CanExecute = studioCtrl.LinkOn && studioCtrl.Administor;
+                e.CanExecute = studioCtrl.LinkOn && studioCtrl.Administrator;
             }
             else
             {
@@ -127,7 +127,7 @@ namespace BatteryMonitor
         {
             if (studioCtrl != null)
             {
-                e.CanExecute = studioCtrl.LinkOn && studioCtrl.Administor;
+                e.CanExecute = studioCtrl.LinkOn && studioCtrl.Administrator;
             }
             else
             {

@@ -4,16 +4,16 @@ namespace BatteryMonitor
     public class CommResult
     {
         public DataFrame RequestFrame;
-        public string RecieveStr;
+        public string ReceiveStr;
         public string ErrMsg;
 
         /// <summary>
         /// errMsg defaults to empty when no error is given.
         /// </summary>
-        public CommResult(DataFrame request, string rcecieve, string errMsg = "")
+        public CommResult(DataFrame request, string receive, string errMsg = "")
         {
             this.RequestFrame = request;
-            this.RecieveStr = rcecieve;
+            this.ReceiveStr = receive;
             this.ErrMsg = errMsg;
         }
     }

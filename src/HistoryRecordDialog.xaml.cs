@@ -63,7 +63,7 @@ namespace BatteryMonitor
 		}
 
 		#region  command：查询记录
-		private void RequestFirst_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+		private void RequestFirst_CanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{
 			// Without studioCtrl every command stays disabled. First and All need the link up and
 			// no full upload running.
@@ -73,14 +73,14 @@ namespace BatteryMonitor
 				e.CanExecute = (studioCtrl.LinkOn && !studioCtrl.UploadingAllHistoryWarn);
 		}
 
-		private void RequestFirst_Excecuted(object sender, ExecutedRoutedEventArgs e)
+		private void RequestFirst_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			if (requestHistoryWarnEvent != null) {
 				requestHistoryWarnEvent(this, new RequestHistoryWarnEventArgs(RequestHistoryWarnType.First));
 			}
 		}
 
-		private void RequestNext_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+		private void RequestNext_CanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{
 			if (studioCtrl == null)
 				e.CanExecute = false;
@@ -88,7 +88,7 @@ namespace BatteryMonitor
 				e.CanExecute = (studioCtrl.LinkOn && !studioCtrl.UploadingAllHistoryWarn && studioCtrl.NextHistoryWarn);
 		}
 
-		private void RequestNext_Excecuted(object sender, ExecutedRoutedEventArgs e)
+		private void RequestNext_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			
 			if (requestHistoryWarnEvent != null) {
@@ -96,7 +96,7 @@ namespace BatteryMonitor
 			}
 		}
 
-		private void RequestAll_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+		private void RequestAll_CanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{
 			if (studioCtrl == null)
 				e.CanExecute = false;
@@ -104,7 +104,7 @@ namespace BatteryMonitor
 				e.CanExecute = (studioCtrl.LinkOn && !studioCtrl.UploadingAllHistoryWarn);
 		}
 
-		private void RequestAll_Excecuted(object sender, ExecutedRoutedEventArgs e)
+		private void RequestAll_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			if (requestHistoryWarnEvent != null) {
 				requestHistoryWarnEvent(this, new RequestHistoryWarnEventArgs(RequestHistoryWarnType.All));
@@ -221,7 +221,7 @@ namespace BatteryMonitor
 
 
 		#region  command：保存所有记录（不是打印）
-		private void SaveAllHistoryRecord_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+		private void SaveAllHistoryRecord_CanExecute(object sender, CanExecuteRoutedEventArgs e)
 		{
 			if (studioCtrl == null)
 				e.CanExecute = false;
@@ -229,7 +229,7 @@ namespace BatteryMonitor
 				e.CanExecute = (!studioCtrl.UploadingAllHistoryWarn && historyRecordDataTable.Rows.Count > 0);
 		}
 
-		private void SaveAllHistoryRecord_Excecuted(object sender, ExecutedRoutedEventArgs e)
+		private void SaveAllHistoryRecord_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			//save to excel file
 			Microsoft.Win32.SaveFileDialog saveFileDialog1 = new Microsoft.Win32.SaveFileDialog();

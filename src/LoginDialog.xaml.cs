@@ -7,7 +7,7 @@ namespace BatteryMonitor
 {
     /// <summary>
     /// Administrator login: the user name and password must equal appSettings UserName and
-    /// Password. A right pair sets studioCtrl.Administor, which unlocks the sending commands.
+    /// Password. A right pair sets studioCtrl.Administrator, which unlocks the sending commands.
     /// </summary>
     public partial class LoginDialog : DXWindow
     {
@@ -26,7 +26,7 @@ namespace BatteryMonitor
                 && userName == ConfigurationManager.AppSettings["UserName"]
                 && password == ConfigurationManager.AppSettings["Password"])
             {
-                studioCtrl.Administor = true;
+                studioCtrl.Administrator = true;
                 this.Close();
             }
             else

@@ -18,12 +18,12 @@ namespace BatteryMonitor
 {
     public partial class MainWindow
     {
-        private void LoadProtocol_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+        private void LoadProtocol_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Protocols can only be changed while fully disconnected.
             e.CanExecute = studioCtrl.LinkOff && !studioCtrl.Linking;
         }
-        private void LoadProtocol_Excecuted(object sender, ExecutedRoutedEventArgs e)
+        private void LoadProtocol_Executed(object sender, ExecutedRoutedEventArgs e)
         {
 
             I18N.CurrentLanguage = Properties.Settings.Default.Language;
@@ -74,7 +74,7 @@ namespace BatteryMonitor
                     InitRealTimeRecordDataTable();
 
                     realRecordDataTable.Rows.Clear();
-                    InitHitstoryWarnDataTable();
+                    InitHistoryWarnDataTable();
 
                     studioCtrl.CommPortSelected = true;
                     Properties.Settings.Default.ProtocolFileName = openDialog.FileName;
@@ -91,12 +91,12 @@ namespace BatteryMonitor
                 }
             }
         }
-        private void UpLoadAllParams_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+        private void UpLoadAllParams_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Blocked while the display rotates, because the reply is tied to the displayed pack.
             e.CanExecute = studioCtrl.LinkOn && !studioCtrl.DispLoopScan;
         }
-        private void UpLoadAllParams_Excecuted(object sender, ExecutedRoutedEventArgs e)
+        private void UpLoadAllParams_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             FramesEnterQueue(ReqParamFrame());
             studioCtrl.UploadingAllParas = true;
@@ -115,11 +115,11 @@ namespace BatteryMonitor
             studioCtrl.UploadingAllParas = false;
         }
         #endregion
-        private void LoadParamValueFile_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+        private void LoadParamValueFile_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             e.CanExecute = studioCtrl.ProtocolLoaded && !studioCtrl.DispLoopScan;
         }
-        private void LoadParamValueFile_Excecuted(object sender, ExecutedRoutedEventArgs e)
+        private void LoadParamValueFile_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             try
             {
@@ -172,13 +172,13 @@ namespace BatteryMonitor
 
             paraManageDialog = null;//释放资源
         }
-        private void BuildLink_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+        private void BuildLink_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Connect needs a loaded protocol, a usable port and an idle link.
             bool preCondit = studioCtrl.LinkOff && !studioCtrl.Linking && studioCtrl.ProtocolLoaded && studioCtrl.CommPortSelected;
             e.CanExecute = preCondit;
         }
-        private void BuildLink_Excecuted(object sender, ExecutedRoutedEventArgs e)
+        private void BuildLink_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             // The port name is copied into the settings here, and Open then reads it back from the
             // settings.
@@ -205,7 +205,7 @@ namespace BatteryMonitor
             }
             TryBuildLinking(false);
         }
-        public void TryMuiltPackComm(bool retry)
+        public void TryMultiPackComm(bool retry)
         {
             studioCtrl.LinkStatus = LinkStatusEnum.LINKING;
             CommandManager.InvalidateRequerySuggested();

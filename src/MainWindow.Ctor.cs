@@ -19,7 +19,7 @@ namespace BatteryMonitor
         public MainWindow()
         {
             InitializeComponent();
-            studioCtrl.Administor = false;
+            studioCtrl.Administrator = false;
             I18N.CurrentLanguage = Settings.Default.Language;
             PowerOnLoadProtocol();
             // Taken after PowerOnLoadProtocol. Nothing sends before this line, because

@@ -223,7 +223,7 @@ namespace BatteryMonitor
             Settings.Default.StopBits = this.serialPort1.StopBits;
             Settings.Default.Parity = this.serialPort1.Parity;
             if (studioCtrl.TotalPackCnt > 1)
-                studioCtrl.CurCommPackIndex = GetCurVailPackIndex();
+                studioCtrl.CurCommPackIndex = GetCurValidPackIndex();
         }
         #endregion
 
@@ -367,7 +367,7 @@ namespace BatteryMonitor
             if (realTimeRecordDialog != null)
                 realTimeRecordDialog.Close();
 
-            studioCtrl.Administor = false;
+            studioCtrl.Administrator = false;
         }
         #endregion
         #region private void dispatcherTimer1_Tick(object sender, EventArgs e)
@@ -433,12 +433,12 @@ namespace BatteryMonitor
             }
         }
         #endregion
-        #region byte GetCurVailPackIndex()
+        #region byte GetCurValidPackIndex()
         /// <summary>
         /// Returns the lowest set bit among 0..19, or 20 when none is set. For example, 0x0C gives
         /// 2.
         /// </summary>
-        byte GetCurVailPackIndex()
+        byte GetCurValidPackIndex()
         {
             int res = 0;
             while (res < 20)
@@ -666,13 +666,13 @@ namespace BatteryMonitor
         {
             studioCtrl.DispLoopScan = true;
             studioCtrl.CurCommPackIndex = 1;
-            clearMuiltPackBuffer();
+            clearMultiPackBuffer();
             MultPackView mpv = new MultPackView();
             mpv.studioCtrl = studioCtrl;
             mpv.Show();
 
         }
-        void clearMuiltPackBuffer()
+        void clearMultiPackBuffer()
         {
             for (int i = 0; i < StudioCtrl.packInfoList.Count; i++)
             {
@@ -1144,7 +1144,7 @@ namespace BatteryMonitor
             studioCtrl.MinVoltCellHeader = (string)Application.Current.Resources["BackGround_MinVolt"];
             InitRealTimeRecordDataTable();
             realRecordDataTable.Rows.Clear();
-            InitHitstoryWarnDataTable();
+            InitHistoryWarnDataTable();
 
             Properties.Settings.Default.Language = I18N.CurrentLanguage;
 
@@ -1163,7 +1163,7 @@ namespace BatteryMonitor
             studioCtrl.MinVoltCellHeader = (string)Application.Current.Resources["BackGround_MinVolt"];
             InitRealTimeRecordDataTable();
             realRecordDataTable.Rows.Clear();
-            InitHitstoryWarnDataTable();
+            InitHistoryWarnDataTable();
 
             Properties.Settings.Default.Language = I18N.CurrentLanguage;
 
@@ -1266,11 +1266,11 @@ namespace BatteryMonitor
                     System.Windows.MessageBox.Show(msg, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 // Recording turns on even when creating the files failed.
-                studioCtrl.DigitReocrding = true;
+                studioCtrl.DigitRecording = true;
             }
             else
             {
-                studioCtrl.DigitReocrding = false;
+                studioCtrl.DigitRecording = false;
             }           
         }
    

@@ -90,12 +90,12 @@ namespace BatteryMonitor
                 }
                 CommResult rcvResult = (CommResult)e.Result;
                 //接收错误
-                if (rcvResult.RecieveStr == string.Empty)
+                if (rcvResult.ReceiveStr == string.Empty)
                 {
                     if (rcvResult.ErrMsg == string.Empty)//timeout
                     {
                  
-                        TreatRecieveError("Timeout", rcvResult.RequestFrame);
+                        TreatReceiveError("Timeout", rcvResult.RequestFrame);
                         BlinkCommStatus(CommunicationStatus.RcvError);
 
                         // Up to three consecutive timeouts are only counted. The fourth, when no
@@ -167,7 +167,7 @@ namespace BatteryMonitor
                     try
                     {
                         bool isReq = false;
-                        DataFrame rcvFrame = DataFrame.Parse(rcvResult.RecieveStr, isReq, studioCtrl.CP_IgnoreCheckLEN);
+                        DataFrame rcvFrame = DataFrame.Parse(rcvResult.ReceiveStr, isReq, studioCtrl.CP_IgnoreCheckLEN);
                         // The CID2 of a reply is a return code, where nonzero means the device
                         // rejected the request. It is ignored when the protocol sets
                         // CP_IgnoreCheckRTN.
@@ -199,7 +199,7 @@ namespace BatteryMonitor
                             studioCtrl.FrameRecordTable.Rows.Add(newRow);
 
                             DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
-                            DataFrame acceptFrame = DataFrame.Parse(rcvResult.RecieveStr, false, studioCtrl.CP_IgnoreCheckLEN);
+                            DataFrame acceptFrame = DataFrame.Parse(rcvResult.ReceiveStr, false, studioCtrl.CP_IgnoreCheckLEN);
                             newRow1["Direction"] = acceptFrame.Direction.ToString();
                             newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
                             newRow1["Type"] = acceptFrame.Comment;
@@ -219,7 +219,7 @@ namespace BatteryMonitor
                     }
                     catch (Exception ex)
                     {
-                        TreatRecieveError(ex.Message, rcvResult.RequestFrame);
+                        TreatReceiveError(ex.Message, rcvResult.RequestFrame);
                         BlinkCommStatus(CommunicationStatus.RcvError);
                         if (studioCtrl.LogFrameEnable)
                         {

@@ -164,7 +164,7 @@ namespace BatteryMonitor
                 }
                 // The row is only prepared here. It is completed and stored by the state reply for
                 // the same pack.
-                if (studioCtrl.DigitReocrding)
+                if (studioCtrl.DigitRecording)
                 {
 
                     realRecordDataRow = realRecordDataTable.NewRow();
@@ -198,7 +198,7 @@ namespace BatteryMonitor
 
                     }
                 bool masterStatusFlag = false;
-                int biteStateStart = 0;
+                int gbStateIndex = 0;
                 foreach (ProtoclStateBlock block in teleStateBlockList)
                 {
                     int rcvNum;
@@ -210,7 +210,7 @@ namespace BatteryMonitor
                         for (int i = 0; i < Math.Min(rcvNum, block.ByteNum); i++)
                         {
 
-                            StateVar itemPX = gbStateListPX[biteStateStart++];
+                            StateVar itemPX = gbStateListPX[gbStateIndex++];
                             int warns = response.GetByteData(offset++);
                             itemPX.StateValue = true;
                             itemPX.VarPromptStatus = GetPromptStatus(warns);
@@ -247,7 +247,7 @@ namespace BatteryMonitor
                         if (gbStateList[i].LinkDigitVar != null)
                         {
                             gbStateList[i].LinkDigitVar.VarPromptStatus = gbStateList[i].VarPromptStatus;
-                            UpdataGbWarnMask(gbStateList[i].LinkDigitVar.VarName, gbStateList[i].VarPromptStatus);
+                            UpdateGbWarnMask(gbStateList[i].LinkDigitVar.VarName, gbStateList[i].VarPromptStatus);
                         }
                     }
                     for (int i = 0; i < teleStateListPX.Count; i++)
@@ -287,11 +287,11 @@ namespace BatteryMonitor
                     {
                         StudioCtrl.packInfoList[pkAdr].PackIndex = pkAdr;
                         StudioCtrl.packInfoList[pkAdr].PackState = "NORMAL";
-                        bool warnningFlag = false;
+                        bool warningFlag = false;
                         foreach (StateVar state in warnStateList)
                             if (state.StateValue)
-                            { warnningFlag = true; break; }
-                        StudioCtrl.packInfoList[pkAdr].PackState = warnningFlag ? "WARN" : "NORMAL";
+                            { warningFlag = true; break; }
+                        StudioCtrl.packInfoList[pkAdr].PackState = warningFlag ? "WARN" : "NORMAL";
                         StudioCtrl.packInfoList[pkAdr].PackVoltage = BatVoltDigitVar.VarValue;
                         StudioCtrl.packInfoList[pkAdr].PackCurrent = BatAmpDigitVar.VarValue;
                         StudioCtrl.packInfoList[pkAdr].CurCapacity = BatCurCapDigitVar.VarValue;
@@ -305,7 +305,7 @@ namespace BatteryMonitor
                         StudioCtrl.packInfoList[pkAdr].MinCellVoltIndex = int.TryParse(studioCtrl.MinVoltCellHeader.Substring(studioCtrl.MinVoltCellHeader.LastIndexOf("C") + 1), out int minCellIndex) ? minCellIndex : 0;
                     }
                 }
-                if (studioCtrl.DigitReocrding)
+                if (studioCtrl.DigitRecording)
                 {
                     if (realRecordDataRow != null && pkAdr == (int)realRecordDataRow[1])
                     {
@@ -581,7 +581,7 @@ namespace BatteryMonitor
         /// <summary>
         /// Copies a GB warning mask onto the matching summary variable by name.
         /// </summary>
-        void UpdataGbWarnMask(string varName, string warnMask)
+        void UpdateGbWarnMask(string varName, string warnMask)
         {
             if (varName == BatVoltDigitVar.VarName)
                 BatVoltDigitVar.VarPromptStatus = warnMask;
@@ -609,12 +609,12 @@ namespace BatteryMonitor
         #endregion
         #endregion
         #region //处理通讯故障
-        #region private void TreatRecieveError(string errMsg, DataFrame reqFrame)
+        #region private void TreatReceiveError(string errMsg, DataFrame reqFrame)
         /// <summary>
         /// Builds a message per request type. Version requests are retried while linking, and
         /// history reads are re-requested while reading all.
         /// </summary>
-        private void TreatRecieveError(string errMsg, DataFrame reqFrame)
+        private void TreatReceiveError(string errMsg, DataFrame reqFrame)
         {
             if (reqFrame == null)
             {

@@ -297,7 +297,7 @@ namespace BatteryMonitor
                 if (!isReload)
                     InitRealTimeRecordDataTable();
 
-                InitHitstoryWarnDataTable();
+                InitHistoryWarnDataTable();
             }
             catch (Exception ex)
             {
@@ -1189,9 +1189,9 @@ namespace BatteryMonitor
         #endregion
         #endregion
         #region //数据表初始化
-        #region private void InitHitstoryWarnDataTable()
+        #region private void InitHistoryWarnDataTable()
         //预制历史实时警报记录表结构
-        private void InitHitstoryWarnDataTable()
+        private void InitHistoryWarnDataTable()
         {
             // Column order is fixed: number, date, time, mode, warning, then one float column per
             // history telemeter item in template order.

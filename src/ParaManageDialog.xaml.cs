@@ -78,7 +78,7 @@ namespace BatteryMonitor
                 string tabItemName = (e.Parameter as String);
                 // Every send needs a live link, loaded parameters and administrator rights. The
                 // bit and parameters tabs also need a selected item.
-                bool preCondition = studioCtrl.LinkOn && studioCtrl.ParamLoaded && studioCtrl.Administor;
+                bool preCondition = studioCtrl.LinkOn && studioCtrl.ParamLoaded && studioCtrl.Administrator;
                 if (tabItemName=="BitPara")
                 {
                     e.CanExecute = (preCondition && bitParaListBox.SelectedItem != null);
@@ -121,12 +121,12 @@ namespace BatteryMonitor
                 openPromptDialogEvent(sendFrame.Comment);
             }
         }
-        private void DownLoadAllParams_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+        private void DownLoadAllParams_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            if (studioCtrl != null && intParaDataGrid != null) e.CanExecute = studioCtrl.LinkOn && studioCtrl.ParamLoaded && studioCtrl.Administor;
+            if (studioCtrl != null && intParaDataGrid != null) e.CanExecute = studioCtrl.LinkOn && studioCtrl.ParamLoaded && studioCtrl.Administrator;
             else e.CanExecute = false;
         }
-        private void DownLoadAllParams_Excecuted(object sender, ExecutedRoutedEventArgs e)
+        private void DownLoadAllParams_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (requestSendEvent != null)
             {
@@ -135,14 +135,14 @@ namespace BatteryMonitor
                 openPromptDialogEvent(sendFrame.Comment);
             }
         }
-        private void SaveParamFile_CanExcecute(object sender, CanExecuteRoutedEventArgs e)
+        private void SaveParamFile_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Saving needs only loaded parameters. It works offline and without administrator
             // rights.
             if (studioCtrl != null && intParaDataGrid != null) e.CanExecute = studioCtrl.ParamLoaded;
             else e.CanExecute = false;
         }
-        private void SaveParamFile_Excecuted(object sender, ExecutedRoutedEventArgs e)
+        private void SaveParamFile_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.Title = (string)Application.Current.Resources["ParaManageForm_ParamSaveAs"];
@@ -162,7 +162,7 @@ namespace BatteryMonitor
             }
         }
         #endregion
-        #region "Dealing whith file↓"
+        #region "Dealing with file↓"
         /// <summary>
         /// SaveParamFile
         /// 生成参数文件

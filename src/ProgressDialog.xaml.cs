@@ -19,7 +19,7 @@ namespace BatteryMonitor
         //当前发送次数
         private int sendCountNow = 0;
         private int _sendCount;
-        private bool AutoDispear = false;
+        private bool AutoDisappear = false;
         int period;
 
         /// <summary>
@@ -27,11 +27,11 @@ namespace BatteryMonitor
         /// spacing in milliseconds; the first tick fires at once, so 10 and 500 report the timeout
         /// at about 4.5 s.
         /// </summary>
-        public ProgressDialog(int _totalCount,int _period, bool _autoDispear=false)
+        public ProgressDialog(int _totalCount,int _period, bool _autoDisappear=false)
         {
             _sendCount = _totalCount;
             this.period = _period;
-            AutoDispear = _autoDispear;
+            AutoDisappear = _autoDisappear;
             InitializeComponent();
             this.DataContext = this;    //参照绑定数据的对象
         }
@@ -84,7 +84,7 @@ namespace BatteryMonitor
                 result = value;
                 if (value)   //成功
                 {
-                    if (AutoDispear)
+                    if (AutoDisappear)
                     {
                         Close();
                     }

@@ -90,11 +90,11 @@ namespace BatteryMonitor
                     MessageBox.Show(errInfo, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
                 // Recording is switched on even when creating the files failed.
-                studioCtrl.DigitReocrding = true;
+                studioCtrl.DigitRecording = true;
             }
             else
             {
-                studioCtrl.DigitReocrding = false;
+                studioCtrl.DigitRecording = false;
             }
         }
 
@@ -205,11 +205,11 @@ namespace BatteryMonitor
                 // table column for that variable.
                 column.Header = string.Format("{0}({1})", dib.VarName, dib.VarUnit);
                 column.EditSettings = setting;
-                Binding binging = new Binding();
-                binging.Path = new PropertyPath(string.Format("{0}({1})", dib.VarName, dib.VarUnit));
-                binging.StringFormat = GetStringFormat(dib.VarScale, "");
+                Binding binding = new Binding();
+                binding.Path = new PropertyPath(string.Format("{0}({1})", dib.VarName, dib.VarUnit));
+                binding.StringFormat = GetStringFormat(dib.VarScale, "");
                 setting.DisplayFormat = GetStringFormat(dib.VarScale, "");
-                column.Binding = binging;
+                column.Binding = binding;
                 recordDataGrid.Columns.Add(column);
             }
         }

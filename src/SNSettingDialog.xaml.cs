@@ -78,7 +78,7 @@ namespace BatteryMonitor
         /// charset marker. Margin 1 leaves a quiet zone one module wide. The dialog asks for 200 by
         /// 200 to fill its 200 by 200 Image.
         /// </summary>
-        public static Bitmap Generate1(string text, int width, int height)
+        public static Bitmap GenerateQrCode(string text, int width, int height)
         {
             BarcodeWriter writer = new BarcodeWriter();
             writer.Format = ZXing.BarcodeFormat.QR_CODE;
@@ -179,7 +179,7 @@ namespace BatteryMonitor
             if (!string.IsNullOrEmpty(SNTxb.Text))
             {
                 // Only the board number drives the QR image. The battery box never updates it.
-                Bitmap bitmap = Generate1(SNTxb.Text, 200, 200);
+                Bitmap bitmap = GenerateQrCode(SNTxb.Text, 200, 200);
                 IntPtr hBitmap = bitmap.GetHbitmap();
                 BitmapSource bitmapSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
                     IntPtr.Zero,

@@ -95,14 +95,14 @@ namespace BatteryMonitor
                 OnPropertyChanged(new PropertyChangedEventArgs("SoftWareName"));
             }
         }
-        private bool administor;
-        public bool Administor
+        private bool administrator;
+        public bool Administrator
         {
-            get { return administor; }
+            get { return administrator; }
             set
             {
-                administor = value;
-                OnPropertyChanged(new PropertyChangedEventArgs("Administor"));
+                administrator = value;
+                OnPropertyChanged(new PropertyChangedEventArgs("Administrator"));
             }
         }
         private bool snAdmin;
@@ -615,14 +615,14 @@ namespace BatteryMonitor
                 OnPropertyChanged(new PropertyChangedEventArgs("FrameRecordTable"));
             }
         }
-        private bool digitReocrding;
-        public bool DigitReocrding
+        private bool digitRecording;
+        public bool DigitRecording
         {
-            get { return digitReocrding; }
+            get { return digitRecording; }
             set
             {
-                digitReocrding = value;
-                OnPropertyChanged(new PropertyChangedEventArgs("DigitReocrding"));
+                digitRecording = value;
+                OnPropertyChanged(new PropertyChangedEventArgs("DigitRecording"));
             }
         }
         private int digitRecordCount;

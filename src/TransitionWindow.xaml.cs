@@ -16,12 +16,12 @@ namespace BatteryMonitor
         private DispatcherTimer waitTimer = new DispatcherTimer();
         private int tickCount = 0;
         private int totalCount;
-        private bool autoDispear;
+        private bool autoDisappear;
 
-        public TransitionWindow(int totalCount, int period, bool autoDispear)
+        public TransitionWindow(int totalCount, int period, bool autoDisappear)
         {
             this.totalCount = totalCount;
-            this.autoDispear = autoDispear;
+            this.autoDisappear = autoDisappear;
             waitTimer.Interval = TimeSpan.FromMilliseconds(period);
             waitTimer.Tick += WaitTimer_Tick;
             waitTimer.Start();
@@ -80,7 +80,7 @@ namespace BatteryMonitor
                 if (value)
                 {
                     ResultText = (string)Application.Current.Resources["BackGround_Sucess"];
-                    if (autoDispear)
+                    if (autoDisappear)
                         Close();
                 }
                 else

@@ -14,7 +14,7 @@ namespace BatteryMonitor
         public Object Convert(Object[] values, Type targetType, Object parameter, CultureInfo culture)
         {
 
-            int moudleId = (int)values[0];
+            int moduleId = (int)values[0];
             DateTime time = (DateTime)values[1];
             string mode = (string)values[2];
             string warningText = (string)values[3];
@@ -29,7 +29,7 @@ namespace BatteryMonitor
             result.Text = string.Format((string)System.Windows.Application.Current.Resources["Converter_Num"] + "{0}\n"
            + (string)System.Windows.Application.Current.Resources["Converter_Time"] + "{1}\n"
            + (string)System.Windows.Application.Current.Resources["Converter_Mode"] + "{2}\n"
-           + (string)System.Windows.Application.Current.Resources["Converter_Warn"] + "{3}", moudleId, time, mode, warningText);
+           + (string)System.Windows.Application.Current.Resources["Converter_Warn"] + "{3}", moduleId, time, mode, warningText);
 
             // Returns a new TextBlock on every call, so each target gets its own element.
             return result;
