@@ -232,19 +232,19 @@ namespace BatteryMonitor
 		private void SaveAllHistoryRecord_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
 			//save to excel file
-			Microsoft.Win32.SaveFileDialog saveFileDialog1 = new Microsoft.Win32.SaveFileDialog();
-			saveFileDialog1.Filter = "xls files (*.xls)|*.xls|All files (*.*)|*.*";
+			Microsoft.Win32.SaveFileDialog saveFileDialog = new Microsoft.Win32.SaveFileDialog();
+			saveFileDialog.Filter = "xls files (*.xls)|*.xls|All files (*.*)|*.*";
 			// The default name is the localized prefix plus a minute-resolution yyyyMMdd_HHmm
 			// stamp.
-			saveFileDialog1.FileName = string.Format(Application.Current.Resources["HistoryForm_HistoryData"] + " {0:yyyyMMdd_HHmm}", DateTime.Now); ;
-			saveFileDialog1.FilterIndex = 1;
-			saveFileDialog1.RestoreDirectory = true;
+			saveFileDialog.FileName = string.Format(Application.Current.Resources["HistoryForm_HistoryData"] + " {0:yyyyMMdd_HHmm}", DateTime.Now); ;
+			saveFileDialog.FilterIndex = 1;
+			saveFileDialog.RestoreDirectory = true;
 
-			if (saveFileDialog1.ShowDialog() == true) {
-				StringBuilder LstcsvDataStringBuilder = recordDataTableToCSV("\t", "\r\n");
+			if (saveFileDialog.ShowDialog() == true) {
+				StringBuilder csvBuilder = recordDataTableToCSV("\t", "\r\n");
 				// Encoding.Default is the system ANSI code page on .NET Framework, so localized
 				// headers depend on the machine's locale.
-				File.WriteAllText(saveFileDialog1.FileName, LstcsvDataStringBuilder.ToString(), Encoding.Default);
+				File.WriteAllText(saveFileDialog.FileName, csvBuilder.ToString(), Encoding.Default);
 			}
 		}
 

@@ -138,8 +138,8 @@ namespace BatteryMonitor
                     catch (Exception ex)
                     {
                         retMsg = (string)System.Windows.Application.Current.Resources["CommandEntity_OpenParamsFileSucess"];
-                        string s1 = string.Format((string)System.Windows.Application.Current.Resources["CommandEntity_MsgBoxMsg"], openDialog.FileName, ex.Message);
-                        System.Windows.MessageBox.Show(s1, (string)System.Windows.Application.Current.Resources["CommandEntity_MsgBoxFail"], MessageBoxButton.OK, MessageBoxImage.Error);
+                        string message = string.Format((string)System.Windows.Application.Current.Resources["CommandEntity_MsgBoxMsg"], openDialog.FileName, ex.Message);
+                        System.Windows.MessageBox.Show(message, (string)System.Windows.Application.Current.Resources["CommandEntity_MsgBoxFail"], MessageBoxButton.OK, MessageBoxImage.Error);
                         retOk = false;
                     }
                     studioCtrl.ParamLoaded = retOk;
@@ -192,14 +192,14 @@ namespace BatteryMonitor
                 }
                 catch (UnauthorizedAccessException)
                 {
-                    string msgInfo1 = string.Format((string)System.Windows.Application.Current.Resources["CommandEntity_PortBusing"], serialPort1.PortName);
-                    System.Windows.MessageBox.Show(msgInfo1, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    string msgInfo = string.Format((string)System.Windows.Application.Current.Resources["CommandEntity_PortBusing"], serialPort1.PortName);
+                    System.Windows.MessageBox.Show(msgInfo, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
                 catch (IOException)
                 {
-                    string msgInfo0 = string.Format((string)System.Windows.Application.Current.Resources["CommandEntity_PortInvalid"], serialPort1.PortName);
-                    System.Windows.MessageBox.Show(msgInfo0, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    string msgInfo = string.Format((string)System.Windows.Application.Current.Resources["CommandEntity_PortInvalid"], serialPort1.PortName);
+                    System.Windows.MessageBox.Show(msgInfo, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                     return;
                 }
             }

@@ -125,39 +125,39 @@ namespace BatteryMonitor
                     BlinkCommStatus(CommunicationStatus.RcvError);
                     if (studioCtrl.LogFrameEnable)
                     {
-                        DataRow newRow = studioCtrl.FrameRecordTable.NewRow();
-                        newRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
-                        newRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
-                        newRow["Type"] = rcvResult.RequestFrame.Comment;
+                        DataRow requestRow = studioCtrl.FrameRecordTable.NewRow();
+                        requestRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
+                        requestRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+                        requestRow["Type"] = rcvResult.RequestFrame.Comment;
                         if (studioCtrl.IsHexDisplay)
                         {
-                            newRow["Format"] = "Hex";
-                            newRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
+                            requestRow["Format"] = "Hex";
+                            requestRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
                         }
                         else
                         {
-                            newRow["Format"] = "ASCII";
-                            newRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
+                            requestRow["Format"] = "ASCII";
+                            requestRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
                         }
-                        newRow["Remarks"] = "Request Ok";
-                        studioCtrl.FrameRecordTable.Rows.Add(newRow);
+                        requestRow["Remarks"] = "Request Ok";
+                        studioCtrl.FrameRecordTable.Rows.Add(requestRow);
 
-                        DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
-                        newRow1["Direction"] = "Response";
-                        newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
-                        newRow1["Type"] = "Error";
+                        DataRow responseRow = studioCtrl.FrameRecordTable.NewRow();
+                        responseRow["Direction"] = "Response";
+                        responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                        responseRow["Type"] = "Error";
                         if (studioCtrl.IsHexDisplay)
                         {
-                            newRow1["Format"] = "Hex";
-                            newRow1["Data"] = "";
+                            responseRow["Format"] = "Hex";
+                            responseRow["Data"] = "";
                         }
                         else
                         {
-                            newRow1["Format"] = "ASCII";
-                            newRow1["Data"] = "";
+                            responseRow["Format"] = "ASCII";
+                            responseRow["Data"] = "";
                         }
-                        newRow1["Remarks"] = rcvResult.ErrMsg == string.Empty ? "Time Out" : rcvResult.ErrMsg;
-                        studioCtrl.FrameRecordTable.Rows.Add(newRow1);
+                        responseRow["Remarks"] = rcvResult.ErrMsg == string.Empty ? "Time Out" : rcvResult.ErrMsg;
+                        studioCtrl.FrameRecordTable.Rows.Add(responseRow);
                     }
                 }
                 else //类型正确
@@ -181,40 +181,40 @@ namespace BatteryMonitor
                         BlinkCommStatus(CommunicationStatus.RcvOk);
                         if (studioCtrl.LogFrameEnable)
                         {
-                            DataRow newRow = studioCtrl.FrameRecordTable.NewRow();
-                            newRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
-                            newRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
-                            newRow["Type"] = rcvResult.RequestFrame.Comment;
+                            DataRow requestRow = studioCtrl.FrameRecordTable.NewRow();
+                            requestRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
+                            requestRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+                            requestRow["Type"] = rcvResult.RequestFrame.Comment;
                             if (studioCtrl.IsHexDisplay)
                             {
-                                newRow["Format"] = "Hex";
-                                newRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
+                                requestRow["Format"] = "Hex";
+                                requestRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
                             }
                             else
                             {
-                                newRow["Format"] = "ASCII";
-                                newRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
+                                requestRow["Format"] = "ASCII";
+                                requestRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
                             }
-                            newRow["Remarks"] = "Request Ok";
-                            studioCtrl.FrameRecordTable.Rows.Add(newRow);
+                            requestRow["Remarks"] = "Request Ok";
+                            studioCtrl.FrameRecordTable.Rows.Add(requestRow);
 
-                            DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
+                            DataRow responseRow = studioCtrl.FrameRecordTable.NewRow();
                             DataFrame acceptFrame = DataFrame.Parse(rcvResult.ReceiveStr, false, studioCtrl.CP_IgnoreCheckLEN);
-                            newRow1["Direction"] = acceptFrame.Direction.ToString();
-                            newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
-                            newRow1["Type"] = acceptFrame.Comment;
+                            responseRow["Direction"] = acceptFrame.Direction.ToString();
+                            responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                            responseRow["Type"] = acceptFrame.Comment;
                             if (studioCtrl.IsHexDisplay)
                             {
-                                newRow1["Format"] = "Hex";
-                                newRow1["Data"] = acceptFrame.ToViewHexString();
+                                responseRow["Format"] = "Hex";
+                                responseRow["Data"] = acceptFrame.ToViewHexString();
                             }
                             else
                             {
-                                newRow1["Format"] = "ASCII";
-                                newRow1["Data"] = acceptFrame.ToViewAscString();
+                                responseRow["Format"] = "ASCII";
+                                responseRow["Data"] = acceptFrame.ToViewAscString();
                             }
-                            newRow1["Remarks"] = "Response Ok";
-                            studioCtrl.FrameRecordTable.Rows.Add(newRow1);
+                            responseRow["Remarks"] = "Response Ok";
+                            studioCtrl.FrameRecordTable.Rows.Add(responseRow);
                         }
                     }
                     catch (Exception ex)
@@ -223,39 +223,39 @@ namespace BatteryMonitor
                         BlinkCommStatus(CommunicationStatus.RcvError);
                         if (studioCtrl.LogFrameEnable)
                         {
-                            DataRow newRow = studioCtrl.FrameRecordTable.NewRow();
-                            newRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
-                            newRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
-                            newRow["Type"] = rcvResult.RequestFrame.Comment;
+                            DataRow requestRow = studioCtrl.FrameRecordTable.NewRow();
+                            requestRow["Direction"] = rcvResult.RequestFrame.Direction.ToString();
+                            requestRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+                            requestRow["Type"] = rcvResult.RequestFrame.Comment;
                             if (studioCtrl.IsHexDisplay)
                             {
-                                newRow["Format"] = "Hex";
-                                newRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
+                                requestRow["Format"] = "Hex";
+                                requestRow["Data"] = rcvResult.RequestFrame.ToViewHexString();
                             }
                             else
                             {
-                                newRow["Format"] = "ASCII";
-                                newRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
+                                requestRow["Format"] = "ASCII";
+                                requestRow["Data"] = rcvResult.RequestFrame.ToViewAscString();
                             }
-                            newRow["Remarks"] = "Request Ok";
-                            studioCtrl.FrameRecordTable.Rows.Add(newRow);
+                            requestRow["Remarks"] = "Request Ok";
+                            studioCtrl.FrameRecordTable.Rows.Add(requestRow);
 
-                            DataRow newRow1 = studioCtrl.FrameRecordTable.NewRow();
-                            newRow1["Direction"] = "Response";
-                            newRow1["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
-                            newRow1["Type"] = "Error";
+                            DataRow responseRow = studioCtrl.FrameRecordTable.NewRow();
+                            responseRow["Direction"] = "Response";
+                            responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                            responseRow["Type"] = "Error";
                             if (studioCtrl.IsHexDisplay)
                             {
-                                newRow1["Format"] = "Hex";
-                                newRow1["Data"] = "";
+                                responseRow["Format"] = "Hex";
+                                responseRow["Data"] = "";
                             }
                             else
                             {
-                                newRow1["Format"] = "ASCII";
-                                newRow1["Data"] = "";
+                                responseRow["Format"] = "ASCII";
+                                responseRow["Data"] = "";
                             }
-                            newRow1["Remarks"] = ex.Message;
-                            studioCtrl.FrameRecordTable.Rows.Add(newRow1);
+                            responseRow["Remarks"] = ex.Message;
+                            studioCtrl.FrameRecordTable.Rows.Add(responseRow);
                         }
                     }
                     // The next frame is sent even when parsing failed, so the polling loop keeps

@@ -465,9 +465,9 @@ namespace BatteryMonitor
                     rcvNum = response.GetByteData(offset++);
                     ExtractTeleMeterData(historyRecordDigitList, 0, historyRecordDigitList.Count, rcvNum, response, ref offset);
 
-                    int col1 = 5;
+                    int col = 5;
                     foreach (DigitVar item in historyRecordDigitList)
-                        historyRow[col1++] = item.VarValue;
+                        historyRow[col++] = item.VarValue;
                     historyRecordDataTable.Rows.Add(historyRow);
 
 

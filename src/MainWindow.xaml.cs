@@ -430,104 +430,104 @@ namespace BatteryMonitor
             if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltRangeStartValue = tmp_int; }
 
-            XmlNode gauge_node1 = group_node.SelectSingleNode("voltGaugeRangeEndValue");
-            if (gauge_node1 != null && int.TryParse(gauge_node1.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeRangeEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltRangeEndValue = tmp_int; }
 
-            XmlNode gauge_node2 = group_node.SelectSingleNode("voltGaugeMajorIntervalCount");
-            if (gauge_node2 != null && uint.TryParse(gauge_node2.InnerText, out tmp_uint))
+            gauge_node = group_node.SelectSingleNode("voltGaugeMajorIntervalCount");
+            if (gauge_node != null && uint.TryParse(gauge_node.InnerText, out tmp_uint))
             { studioCtrl.VoltMajorIntervalCount = tmp_uint; }
 
-            XmlNode gauge_node3 = group_node.SelectSingleNode("voltGaugeLowProtStartValue");
-            if (gauge_node3 != null && int.TryParse(gauge_node3.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeLowProtStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltLowProtStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node4 = group_node.SelectSingleNode("voltGaugeLowProtEndValue");
-            if (gauge_node4 != null && int.TryParse(gauge_node4.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeLowProtEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltLowProtEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node5 = group_node.SelectSingleNode("voltGaugeLowWarnStartValue");
-            if (gauge_node5 != null && int.TryParse(gauge_node5.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeLowWarnStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltLowWarnStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node6 = group_node.SelectSingleNode("voltGaugeLowWarnEndValue");
-            if (gauge_node6 != null && int.TryParse(gauge_node6.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeLowWarnEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltLowWarnEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node7 = group_node.SelectSingleNode("voltGaugeNormalStartValue");
-            if (gauge_node7 != null && int.TryParse(gauge_node7.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeNormalStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltNormalStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node8 = group_node.SelectSingleNode("voltGaugeNormalEndValue");
-            if (gauge_node8 != null && int.TryParse(gauge_node8.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeNormalEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltNormalEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node9 = group_node.SelectSingleNode("voltGaugeHighWarnStartValue");
-            if (gauge_node9 != null && int.TryParse(gauge_node9.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeHighWarnStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltHighWarnStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node10 = group_node.SelectSingleNode("voltGaugeHighWarnEndValue");
-            if (gauge_node10 != null && int.TryParse(gauge_node10.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeHighWarnEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltHighWarnEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node11 = group_node.SelectSingleNode("voltGaugeHighProtStartValue");
-            if (gauge_node11 != null && int.TryParse(gauge_node11.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeHighProtStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltHighProtStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge_node12 = group_node.SelectSingleNode("voltGaugeHighProtEndValue");
-            if (gauge_node12 != null && int.TryParse(gauge_node12.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("voltGaugeHighProtEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.VoltHighProtEndValue = new RangeValue(tmp_int); }
             //电流表盘
-            XmlNode gauge1_node = group_node.SelectSingleNode("curGaugeRangeStartValue");
-            if (gauge1_node != null && int.TryParse(gauge1_node.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeRangeStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurRangeStartValue = tmp_int; }
 
-            XmlNode gauge1_node1 = group_node.SelectSingleNode("curGaugeRangeEndValue");
-            if (gauge1_node1 != null && int.TryParse(gauge1_node1.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeRangeEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurRangeEndValue = tmp_int; }
 
-            XmlNode gauge1_node2 = group_node.SelectSingleNode("curGaugeMajorIntervalCount");
-            if (gauge1_node2 != null && uint.TryParse(gauge1_node2.InnerText, out tmp_uint))
+            gauge_node = group_node.SelectSingleNode("curGaugeMajorIntervalCount");
+            if (gauge_node != null && uint.TryParse(gauge_node.InnerText, out tmp_uint))
             { studioCtrl.CurMajorIntervalCount = tmp_uint; }
 
-            XmlNode gauge1_node3 = group_node.SelectSingleNode("curGaugeLowProtStartValue");
-            if (gauge1_node3 != null && int.TryParse(gauge1_node3.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeLowProtStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurLowProtStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node4 = group_node.SelectSingleNode("curGaugeLowProtEndValue");
-            if (gauge1_node4 != null && int.TryParse(gauge1_node4.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeLowProtEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurLowProtEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node5 = group_node.SelectSingleNode("curGaugeLowWarnStartValue");
-            if (gauge1_node5 != null && int.TryParse(gauge1_node5.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeLowWarnStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurLowWarnStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node6 = group_node.SelectSingleNode("curGaugeLowWarnEndValue");
-            if (gauge1_node6 != null && int.TryParse(gauge1_node6.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeLowWarnEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurLowWarnEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node7 = group_node.SelectSingleNode("curGaugeNormalStartValue");
-            if (gauge1_node7 != null && int.TryParse(gauge1_node7.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeNormalStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurNormalStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node8 = group_node.SelectSingleNode("curGaugeNormalEndValue");
-            if (gauge1_node8 != null && int.TryParse(gauge1_node8.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeNormalEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurNormalEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node9 = group_node.SelectSingleNode("curGaugeHighWarnStartValue");
-            if (gauge1_node9 != null && int.TryParse(gauge1_node9.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeHighWarnStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurHighWarnStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node10 = group_node.SelectSingleNode("curGaugeHighWarnEndValue");
-            if (gauge1_node10 != null && int.TryParse(gauge1_node10.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeHighWarnEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurHighWarnEndValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node11 = group_node.SelectSingleNode("curGaugeHighProtStartValue");
-            if (gauge1_node11 != null && int.TryParse(gauge1_node11.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeHighProtStartValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurHighProtStartValue = new RangeValue(tmp_int); }
 
-            XmlNode gauge1_node12 = group_node.SelectSingleNode("curGaugeHighProtEndValue");
-            if (gauge1_node12 != null && int.TryParse(gauge1_node12.InnerText, out tmp_int))
+            gauge_node = group_node.SelectSingleNode("curGaugeHighProtEndValue");
+            if (gauge_node != null && int.TryParse(gauge_node.InnerText, out tmp_int))
             { studioCtrl.CurHighProtEndValue = new RangeValue(tmp_int); }
         }
         #endregion
@@ -1197,21 +1197,21 @@ namespace BatteryMonitor
             // history telemeter item in template order.
             historyRecordDataTable.Columns.Clear();
 
-            DataColumn column = new DataColumn((string)Application.Current.Resources["HistoryForm_Num"]);
-            column.DataType = Type.GetType("System.Int32");
-            historyRecordDataTable.Columns.Add(column);
-            DataColumn column1 = new DataColumn((string)Application.Current.Resources["HistoryForm_Date"]);
-            column1.DataType = Type.GetType("System.DateTime");
-            historyRecordDataTable.Columns.Add(column1);
-            DataColumn column2 = new DataColumn((string)Application.Current.Resources["HistoryForm_Time"]);
-            column2.DataType = Type.GetType("System.DateTime");
-            historyRecordDataTable.Columns.Add(column2);
-            DataColumn column3 = new DataColumn((string)Application.Current.Resources["HistoryForm_Mode"]);
-            column3.DataType = Type.GetType("System.String");
-            historyRecordDataTable.Columns.Add(column3);
-            DataColumn column4 = new DataColumn((string)Application.Current.Resources["HistoryForm_Warn"]);
-            column4.DataType = Type.GetType("System.String");
-            historyRecordDataTable.Columns.Add(column4);
+            DataColumn numColumn = new DataColumn((string)Application.Current.Resources["HistoryForm_Num"]);
+            numColumn.DataType = Type.GetType("System.Int32");
+            historyRecordDataTable.Columns.Add(numColumn);
+            DataColumn dateColumn = new DataColumn((string)Application.Current.Resources["HistoryForm_Date"]);
+            dateColumn.DataType = Type.GetType("System.DateTime");
+            historyRecordDataTable.Columns.Add(dateColumn);
+            DataColumn timeColumn = new DataColumn((string)Application.Current.Resources["HistoryForm_Time"]);
+            timeColumn.DataType = Type.GetType("System.DateTime");
+            historyRecordDataTable.Columns.Add(timeColumn);
+            DataColumn modeColumn = new DataColumn((string)Application.Current.Resources["HistoryForm_Mode"]);
+            modeColumn.DataType = Type.GetType("System.String");
+            historyRecordDataTable.Columns.Add(modeColumn);
+            DataColumn warnColumn = new DataColumn((string)Application.Current.Resources["HistoryForm_Warn"]);
+            warnColumn.DataType = Type.GetType("System.String");
+            historyRecordDataTable.Columns.Add(warnColumn);
             foreach (DigitVar var in historyRecordDigitList)
             {
                 // The column name is "Name(Unit)". Two items with the same name and unit would
@@ -1249,24 +1249,24 @@ namespace BatteryMonitor
 
             realRecordDataTable.Columns.Clear();
 
-            DataColumn column = new DataColumn((string)Application.Current.Resources["RealTimeForm_Num"]);
-            column.DataType = Type.GetType("System.Int32");
-            realRecordDataTable.Columns.Add(column);
-            DataColumn column0 = new DataColumn("Pack#");
-            column0.DataType = Type.GetType("System.Int32");
-            realRecordDataTable.Columns.Add(column0);
-            DataColumn column1 = new DataColumn((string)Application.Current.Resources["RealTimeForm_Date"]);
-            column1.DataType = Type.GetType("System.DateTime");
-            realRecordDataTable.Columns.Add(column1);
-            DataColumn column2 = new DataColumn((string)Application.Current.Resources["RealTimeForm_Time"]);
-            column2.DataType = Type.GetType("System.DateTime");
-            realRecordDataTable.Columns.Add(column2);
-            DataColumn column3 = new DataColumn((string)Application.Current.Resources["RealTimeForm_Mode"]);
-            column3.DataType = Type.GetType("System.String");
-            realRecordDataTable.Columns.Add(column3);
-            DataColumn column4 = new DataColumn((string)Application.Current.Resources["RealTimeForm_Warn"]);
-            column4.DataType = Type.GetType("System.String");
-            realRecordDataTable.Columns.Add(column4);
+            DataColumn numColumn = new DataColumn((string)Application.Current.Resources["RealTimeForm_Num"]);
+            numColumn.DataType = Type.GetType("System.Int32");
+            realRecordDataTable.Columns.Add(numColumn);
+            DataColumn packColumn = new DataColumn("Pack#");
+            packColumn.DataType = Type.GetType("System.Int32");
+            realRecordDataTable.Columns.Add(packColumn);
+            DataColumn dateColumn = new DataColumn((string)Application.Current.Resources["RealTimeForm_Date"]);
+            dateColumn.DataType = Type.GetType("System.DateTime");
+            realRecordDataTable.Columns.Add(dateColumn);
+            DataColumn timeColumn = new DataColumn((string)Application.Current.Resources["RealTimeForm_Time"]);
+            timeColumn.DataType = Type.GetType("System.DateTime");
+            realRecordDataTable.Columns.Add(timeColumn);
+            DataColumn modeColumn = new DataColumn((string)Application.Current.Resources["RealTimeForm_Mode"]);
+            modeColumn.DataType = Type.GetType("System.String");
+            realRecordDataTable.Columns.Add(modeColumn);
+            DataColumn warnColumn = new DataColumn((string)Application.Current.Resources["RealTimeForm_Warn"]);
+            warnColumn.DataType = Type.GetType("System.String");
+            realRecordDataTable.Columns.Add(warnColumn);
             foreach (DigitVar var in realRecordDataDefList)
             {
                 DataColumn columnValue = new DataColumn($"{var.VarName}({var.VarUnit})");

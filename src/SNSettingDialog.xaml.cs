@@ -61,11 +61,11 @@ namespace BatteryMonitor
                 requestSendEvent(this, new RequestSendEventArgs(pack));
             }
             SNTxb.Focus();
-            DataFrame pack1 = ReadBatSn();
+            DataFrame batPack = ReadBatSn();
             if (requestSendEvent != null)
             {
                 studioCtrl.BatSN = string.Empty;
-                requestSendEvent(this, new RequestSendEventArgs(pack1));
+                requestSendEvent(this, new RequestSendEventArgs(batPack));
             }
             this.mainGrid.DataContext = studioCtrl;
 
