@@ -282,7 +282,7 @@ namespace BatteryMonitor
         private uint GetPacksCheckState()
         {
             totalPackCnt = 0;
-            uint flags = 0x0000; ;
+            uint flags = 0x0000;
             if (checkBoxPack1.IsChecked==true)
             {
                 flags |= (0x0001 << 0);

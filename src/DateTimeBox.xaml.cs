@@ -186,7 +186,6 @@ namespace BatteryMonitor
         private static void OnTimeChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             DateTimeBox dateTimeBox = (DateTimeBox)sender;
-            DateTime oldTime = (DateTime)e.OldValue;
             DateTime newTime = (DateTime)e.NewValue;
             dateTimeBox.year = newTime.Year;
             dateTimeBox.month = newTime.Month;

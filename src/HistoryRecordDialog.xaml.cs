@@ -236,7 +236,7 @@ namespace BatteryMonitor
 			saveFileDialog.Filter = "xls files (*.xls)|*.xls|All files (*.*)|*.*";
 			// The default name is the localized prefix plus a minute-resolution yyyyMMdd_HHmm
 			// stamp.
-			saveFileDialog.FileName = string.Format(Application.Current.Resources["HistoryForm_HistoryData"] + " {0:yyyyMMdd_HHmm}", DateTime.Now); ;
+			saveFileDialog.FileName = string.Format(Application.Current.Resources["HistoryForm_HistoryData"] + " {0:yyyyMMdd_HHmm}", DateTime.Now);
 			saveFileDialog.FilterIndex = 1;
 			saveFileDialog.RestoreDirectory = true;
 

@@ -43,7 +43,7 @@ namespace BatteryMonitor
                     System.Windows.MessageBox.Show(loadOkString, (string)System.Windows.Application.Current.Resources["CommandEntity_MsgBoxTips"], MessageBoxButton.OK, MessageBoxImage.Information);
                     // A file name stem ending in "EN" switches to English, and any other stem to
                     // Chinese.
-                    if (openDialog.SafeFileName.Substring(0, openDialog.SafeFileName.IndexOf('.')).EndsWith("EN"))
+                    if (LanguageName.EndsWith("EN"))
                        
                     {
                         I18N.CurrentLanguage = "en";
@@ -131,7 +131,7 @@ namespace BatteryMonitor
                     string retMsg;
                     try
                     {
-                        LoadParamValueFile(openDialog.FileName); ;
+                        LoadParamValueFile(openDialog.FileName);
                         retMsg = (string)System.Windows.Application.Current.Resources["CommandEntity_OpenParamsFileSucess"];
                         retOk = true;
                     }
@@ -175,8 +175,7 @@ namespace BatteryMonitor
         private void BuildLink_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             // Connect needs a loaded protocol, a usable port and an idle link.
-            bool preCondit = studioCtrl.LinkOff && !studioCtrl.Linking && studioCtrl.ProtocolLoaded && studioCtrl.CommPortSelected;
-            e.CanExecute = preCondit;
+            e.CanExecute = studioCtrl.LinkOff && !studioCtrl.Linking && studioCtrl.ProtocolLoaded && studioCtrl.CommPortSelected;
         }
         private void BuildLink_Executed(object sender, ExecutedRoutedEventArgs e)
         {
@@ -222,7 +221,7 @@ namespace BatteryMonitor
             // not block.
             if (!retry)
             {
-                bool? res = progressDialog.ShowDialog();
+                progressDialog.ShowDialog();
                 progressDialog = null;//释放资源
             }
             else
@@ -240,13 +239,13 @@ namespace BatteryMonitor
             commReqQueue.Clear();
             FramesEnterQueue(ReqProtocolVerFrame());
             progressDialog = new ProgressDialog(5, 1000, false);
-            progressDialog.TypeMsg = (string)System.Windows.Application.Current.Resources["CommandEntity_Connecting"];  ;
+            progressDialog.TypeMsg = (string)System.Windows.Application.Current.Resources["CommandEntity_Connecting"];
             progressDialog.noneDetailText = true;
             progressDialog.userCancelEvent += new ProgressDialog.infoevent(this.On_ReqLinkUserCancelEvent);
 
             if (!retry)
             {
-                bool? res = progressDialog.ShowDialog();
+                progressDialog.ShowDialog();
                 progressDialog = null;//释放资源
             }
             else
@@ -296,8 +295,7 @@ namespace BatteryMonitor
         {
             // Manual refresh is disabled while auto refresh runs, to avoid interleaving the two
             // request streams.
-            bool preCondit = studioCtrl.LinkOn && !studioCtrl.AutoFlash && !studioCtrl.Breaking;
-            e.CanExecute = preCondit;
+            e.CanExecute = studioCtrl.LinkOn && !studioCtrl.AutoFlash && !studioCtrl.Breaking;
         }
         private void ManualFlash_Executed(object sender, ExecutedRoutedEventArgs e)
         {
@@ -373,7 +371,7 @@ namespace BatteryMonitor
                 progressDialog.TypeMsg = (string)System.Windows.Application.Current.Resources["CommandEntity_ReadAllHistoryRecord"];
                 progressDialog.noneDetailText = true;
                 progressDialog.userCancelEvent += new ProgressDialog.infoevent(this.On_ReqHistoryWarnUserCancelEvent);
-                bool? res = progressDialog.ShowDialog();
+                progressDialog.ShowDialog();
                 progressDialog = null;//释放资源
             }
             else

@@ -443,7 +443,7 @@ namespace BatteryMonitor
             int res = 0;
             while (res < 20)
             {
-                if ((studioCtrl.PacksScanFlag & ((long)1 << res)) != 0)
+                if ((studioCtrl.PacksScanFlag & (1L << res)) != 0)
                 {
                     break;
                 }
@@ -471,7 +471,7 @@ namespace BatteryMonitor
                     nextIndex = 0;
                     break;
                 }
-                else if ((studioCtrl.PacksScanFlag & ((long)1 << nextIndex)) != 0)
+                else if ((studioCtrl.PacksScanFlag & (1L << nextIndex)) != 0)
                 {
                     break;
                 }
@@ -1121,10 +1121,7 @@ namespace BatteryMonitor
         /// </summary>
         uint clrBit(uint src, byte bitindex)
         {
-            int res = (int)src;
-            res &= ~(1 << bitindex);
-            src = (uint)res;
-            return (uint)res;
+            return src & ~(1u << bitindex);
         }
         #endregion
 
@@ -1222,7 +1219,7 @@ namespace BatteryMonitor
                     }
                     // One base name per minute, so starting twice in the same minute overwrites
                     // those files.
-                    string baseFileName = string.Format($@"RealTimeRecord\{DateTime.Now:yyyyMMdd_HHmm}");
+                    string baseFileName = $@"RealTimeRecord\{DateTime.Now:yyyyMMdd_HHmm}";
                     studioCtrl.DigitRecordSyncFileName = baseFileName;
                     #region 建立最大16模块的表头
                     StringBuilder builder = new StringBuilder();
@@ -1245,15 +1242,15 @@ namespace BatteryMonitor
                     {
                         if (studioCtrl.PacksScanFlag == 0x0)
                         {
-                            string finalFileStr = string.Format($@"{baseFileName}_Pack_0.xls");
+                            string finalFileStr = $@"{baseFileName}_Pack_0.xls";
                             // The file is tab-separated text despite the .xls extension.
                             File.WriteAllText(finalFileStr, builder.ToString(), UnicodeEncoding.Default);
                         }
                         else
                         {
-                            if ((studioCtrl.PacksScanFlag & ((long)1 << i)) != 0)
+                            if ((studioCtrl.PacksScanFlag & (1L << i)) != 0)
                             {
-                                string finalFileStr = string.Format($@"{baseFileName}_Pack_{i}.xls");
+                                string finalFileStr = $@"{baseFileName}_Pack_{i}.xls";
                                 File.WriteAllText(finalFileStr, builder.ToString(), UnicodeEncoding.Default);
                             }
                         }
@@ -1281,7 +1278,7 @@ namespace BatteryMonitor
             DrawOptions drawOptions = e.DrawOptions;
             // The point's Tag must hold the DigitVar, or the cast throws.
             DigitVar var = (DigitVar)e.SeriesPoint.Tag;
-            Color newColor = Color.FromArgb(255, 249, 170, 15);
+            Color newColor;
             // The colour follows the prompt status string. An unknown status keeps the default
             // orange.
             switch (var.VarPromptStatus)

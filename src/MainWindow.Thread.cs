@@ -144,7 +144,7 @@ namespace BatteryMonitor
 
                         DataRow responseRow = studioCtrl.FrameRecordTable.NewRow();
                         responseRow["Direction"] = "Response";
-                        responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                        responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                         responseRow["Type"] = "Error";
                         if (studioCtrl.IsHexDisplay)
                         {
@@ -201,7 +201,7 @@ namespace BatteryMonitor
                             DataRow responseRow = studioCtrl.FrameRecordTable.NewRow();
                             DataFrame acceptFrame = DataFrame.Parse(rcvResult.ReceiveStr, false, studioCtrl.CP_IgnoreCheckLEN);
                             responseRow["Direction"] = acceptFrame.Direction.ToString();
-                            responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                            responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                             responseRow["Type"] = acceptFrame.Comment;
                             if (studioCtrl.IsHexDisplay)
                             {
@@ -242,7 +242,7 @@ namespace BatteryMonitor
 
                             DataRow responseRow = studioCtrl.FrameRecordTable.NewRow();
                             responseRow["Direction"] = "Response";
-                            responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss"); ;
+                            responseRow["Time"] = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
                             responseRow["Type"] = "Error";
                             if (studioCtrl.IsHexDisplay)
                             {

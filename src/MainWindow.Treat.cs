@@ -83,7 +83,6 @@ namespace BatteryMonitor
             }
             else if (request.CID2 == studioCtrl.ProtocolCmd.CID2_TeleMeter)
             {
-                float maxCell = 0, minCell = 0;
                 int offset = 0;//rcvFrame.DATA_INFO 解析数据逐项偏移量
                 int  rcvDataFlag;
                 // The data flag and pack count bytes are skipped when the protocol says the reply
@@ -95,7 +94,6 @@ namespace BatteryMonitor
                 if (!studioCtrl.CP_IgnoreTeleMeterPackNum)
                     rcvPackNum = response.GetByteData(offset++);
                 else rcvPackNum = 1;
-                byte baseRcvPackNum = Convert.ToByte(rcvPackNum);
                
                 int pkAdr = response.ADR;
                 if (studioCtrl.CurCommPackIndex == pkAdr)                    
@@ -189,7 +187,6 @@ namespace BatteryMonitor
                 int offset = 0;//rcvFrame.DATA_INFO 解析数据逐项偏移量
                 int rcvDataFlag = response.GetByteData(offset++);
                 int rcvPackNum = response.GetByteData(offset++);
-                byte baseRcvPackNum = Convert.ToByte(rcvPackNum);
               
                 int pkAdr = response.ADR;
                 if (studioCtrl.CurCommPackIndex == pkAdr)
@@ -197,7 +194,6 @@ namespace BatteryMonitor
                         studioCtrl.CurDispPackIndex = studioCtrl.CurCommPackIndex;
 
                     }
-                bool masterStatusFlag = false;
                 int gbStateIndex = 0;
                 foreach (ProtoclStateBlock block in teleStateBlockList)
                 {

@@ -762,7 +762,6 @@ namespace BatteryMonitor
                     
                     // ByteNumAdjust is added to the received byte count at parse time. A missing
                     // node or a non-integer value aborts the load.
-                    string ByteNumAdjust = stateBlock_node.SelectSingleNode("ByteNumAdjust").InnerText;
                     stateBlockInfo.ByteNumAdjust = int.Parse(stateBlock_node.SelectSingleNode("ByteNumAdjust").InnerText);
                     int maxByteIndex = 0;
                     XmlNodeList stateNodeList = stateBlock_node.SelectNodes("teleSignal");
@@ -932,8 +931,7 @@ namespace BatteryMonitor
             string name = node.SelectSingleNode("Name").InnerText;
             int byteIndex = (int)UInt32.Parse(node.SelectSingleNode("ByteIndex").InnerText);
             int bitIndex = (int)UInt32.Parse(node.SelectSingleNode("BitIndex").InnerText);
-            ParaBitVar retItem = new ParaBitVar(name, byteIndex, bitIndex, bitParaGroupList[byteIndex]);
-            return retItem;
+            return new ParaBitVar(name, byteIndex, bitIndex, bitParaGroupList[byteIndex]);
         }
         #endregion
         #region  LoadCanProtocolTemplate(XmlNode xmlNode)        
@@ -987,7 +985,6 @@ namespace BatteryMonitor
             {
                 warnStateList.Add(XmlNodeGetStateVar(signal_node));
             }
-            XmlNode stateByteNumNode = warnRoot.SelectSingleNode("teleSignalByteNum");
             List<DigitVar> meterList = new List<DigitVar>();
             XmlNodeList teleMeterNodeList = warnRoot.SelectNodes("teleMeter");
             foreach (XmlNode meter_node in teleMeterNodeList)
@@ -1280,25 +1277,20 @@ namespace BatteryMonitor
         private void InitCommStatusLedAnimation()
         {
             #region initColor 定义动画过程颜色
-            Color blinkOnColor = new Color();
-
             // The error LED flashes red, and the transmit and receive-OK LEDs flash green. The off
             // colour has zero alpha, so the lamp goes transparent.
-            blinkOnColor = Color.FromArgb(0xff, 0xff, 0, 0);
-            Color txdOffColor = new Color();
-            txdOffColor = Color.FromArgb(0xff, 0, 0xff, 0);
-            Color rcvOkOffColor = new Color();
-            rcvOkOffColor = Color.FromArgb(0xff, 0, 0xff, 0);
-            Color blinkOffColor = new Color();
+            Color rcvErrOnColor = Color.FromArgb(0xff, 0xff, 0, 0);
+            Color txdOnColor = Color.FromArgb(0xff, 0, 0xff, 0);
+            Color rcvOkOnColor = Color.FromArgb(0xff, 0, 0xff, 0);
 
-            blinkOffColor = Color.FromArgb(0, 0xff, 0xff, 0xff);
+            Color blinkOffColor = Color.FromArgb(0, 0xff, 0xff, 0xff);
 
 
             #endregion
 
-            TxdStoryBoard = initBlinkLedStoryBoard("txdAnimatedBrush", txdOffColor, blinkOffColor, 0.3);
-            RcvOkStoryBoard = initBlinkLedStoryBoard("rcvOkAnimatedBrush", rcvOkOffColor, blinkOffColor, 0.8);
-            RcvErrStoryBoard = initBlinkLedStoryBoard("rcvErrAnimatedBrush", blinkOnColor, blinkOffColor, 0.8);
+            TxdStoryBoard = initBlinkLedStoryBoard("txdAnimatedBrush", txdOnColor, blinkOffColor, 0.3);
+            RcvOkStoryBoard = initBlinkLedStoryBoard("rcvOkAnimatedBrush", rcvOkOnColor, blinkOffColor, 0.8);
+            RcvErrStoryBoard = initBlinkLedStoryBoard("rcvErrAnimatedBrush", rcvErrOnColor, blinkOffColor, 0.8);
         }
         #region private Storyboard initBlinkLedStoryBoard(string solidBrushName, Color blinkOnColor, Color blinkOffColor)
         /// <summary>
@@ -1354,10 +1346,7 @@ namespace BatteryMonitor
 
 
             logInfoList.Add(string.Format("{0} 程序启动.", DateTime.Now));
-            for (int i = 0; i < 1; i++)
-            {
-                tabSource.Add(studioCtrl);
-            }
+            tabSource.Add(studioCtrl);
            
             studioCtrl.CommPortSelected = true;
         }
@@ -1468,11 +1457,9 @@ namespace BatteryMonitor
         private DataFrame ReqManufactureFrame()
         {
             studioCtrl.CurCommPackAdr = (byte)studioCtrl.CurCommPackIndex;
-            DataFrame retFrame;
-                retFrame = new DataFrame(studioCtrl.RemoteProtocolVer,
-                                                    studioCtrl.ProtocolCmd.CID2_Manufacture,
-                                                    studioCtrl.CurCommPackAdr);
-       
+            DataFrame retFrame = new DataFrame(studioCtrl.RemoteProtocolVer,
+                                                studioCtrl.ProtocolCmd.CID2_Manufacture,
+                                                studioCtrl.CurCommPackAdr);
             retFrame.Comment = (string)Application.Current.Resources["MainForm_GetManufacturerInfo"];
             return retFrame;
         }
@@ -1500,8 +1487,7 @@ namespace BatteryMonitor
             ParaInfo paraIndex;
             paraIndex.ByteNum = 1;
             paraIndex.Value = protocolType;
-            DataFrame retFrame;
-            retFrame = new DataFrame(studioCtrl.RemoteProtocolVer,
+            DataFrame retFrame = new DataFrame(studioCtrl.RemoteProtocolVer,
                 studioCtrl.ProtocolCmd.CID2_SetCanProtocol,
                 studioCtrl.CurCommPackAdr, paraIndex);
 
@@ -1516,8 +1502,7 @@ namespace BatteryMonitor
             ParaInfo paraIndex;
             paraIndex.ByteNum = 1;
             paraIndex.Value = protocolType;
-            DataFrame retFrame;
-            retFrame = new DataFrame(studioCtrl.RemoteProtocolVer,
+            DataFrame retFrame = new DataFrame(studioCtrl.RemoteProtocolVer,
                 studioCtrl.ProtocolCmd.CID2_Set485Protocol,
                 studioCtrl.CurCommPackAdr,paraIndex);
 
@@ -1535,8 +1520,8 @@ namespace BatteryMonitor
             //设置参数
             ParaInfo paraPackIndex;
             paraPackIndex.ByteNum = 1;
-            paraPackIndex.Value = (int)studioCtrl.CurDispPackIndex;
-            int spackIndex = (int)studioCtrl.CurDispPackIndex;
+            paraPackIndex.Value = studioCtrl.CurDispPackIndex;
+            int spackIndex = studioCtrl.CurDispPackIndex;
             ParaInfo paraIndex;
             paraIndex.ByteNum = 1;
             paraIndex.Value = srcPara.ParaIndex;

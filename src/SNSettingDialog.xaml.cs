@@ -47,8 +47,7 @@ namespace BatteryMonitor
         {
             // The resource must be a comma-separated list. Its order matters because the handlers
             // treat index 0 as read and index 1 as write.
-            string tmp = (string)Application.Current.Resources["SnSettingForm_ModelSource"];
-            string[] modelSource = tmp.Split(',');
+            string[] modelSource = ((string)Application.Current.Resources["SnSettingForm_ModelSource"]).Split(',');
             modelComb.ItemsSource = modelSource;
             // Index 0 opens the dialog in read mode.
             modelComb.SelectedIndex = 0;
@@ -91,8 +90,7 @@ namespace BatteryMonitor
                 Margin = 1
             };
             writer.Options = options;
-            Bitmap img = writer.Write(text);
-            return img;
+            return writer.Write(text);
 
         }
 
