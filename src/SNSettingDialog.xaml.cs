@@ -394,7 +394,7 @@ namespace BatteryMonitor
         {
             int index = studioCtrl.CurDispPackIndex;
             DataFrame pkt = new DataFrame(this.studioCtrl.RemoteProtocolVer, this.studioCtrl.ProtocolCmd.CID2_GetSN, index, new ParaInfo[0]);
-            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_GetBatSn"];
+            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_GetBmsSn"];
             return pkt;
         }
 
@@ -418,7 +418,7 @@ namespace BatteryMonitor
                     paras[i].Value = ' ';
             }
             DataFrame pkt = new DataFrame(this.studioCtrl.RemoteProtocolVer, this.studioCtrl.ProtocolCmd.CID2_SetSN, index, paras);
-            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_SetBatSn"];
+            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_SetBmsSn"];
             return pkt;
         }
 
@@ -429,7 +429,7 @@ namespace BatteryMonitor
         {
             int index = studioCtrl.CurDispPackIndex;
             DataFrame pkt = new DataFrame(this.studioCtrl.RemoteProtocolVer, this.studioCtrl.ProtocolCmd.CID2_GetBatSN, index, new ParaInfo[0]);
-            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_GetBmsSn"];
+            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_GetBatSn"];
             return pkt;
         }
 
@@ -449,7 +449,7 @@ namespace BatteryMonitor
                     paras[i].Value = ' ';
             }
             DataFrame pkt = new DataFrame(this.studioCtrl.RemoteProtocolVer, this.studioCtrl.ProtocolCmd.CID2_SetBatSN, index, paras);
-            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_SetBmsSn"];
+            pkt.Comment = (string)Application.Current.Resources["SnSettingForm_SetBatSn"];
             return pkt;
         }
     }

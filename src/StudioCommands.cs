@@ -14,11 +14,7 @@ namespace BatteryMonitor
         /// have no setters.
         /// </summary>
         private static RoutedUICommand loadProtocol;
-        /// <summary>
-        /// The field is named loadParamFile, but the command's name and its property are
-        /// LoadParamValueFile. Search by the property name when tracing bindings.
-        /// </summary>
-        private static RoutedUICommand loadParamFile;
+        private static RoutedUICommand loadParamValueFile;
         private static RoutedUICommand saveParamFile;
         private static RoutedUICommand upLoadAllParams;
         private static RoutedUICommand downLoadAllParams;
@@ -56,7 +52,7 @@ namespace BatteryMonitor
                 "LoadProtocol",
                 typeof(StudioCommands));
 
-            loadParamFile = new RoutedUICommand(
+            loadParamValueFile = new RoutedUICommand(
                 "LoadParamValueFile",
                 "LoadParamValueFile",
                 typeof(StudioCommands));
@@ -171,7 +167,7 @@ namespace BatteryMonitor
 
         public static RoutedUICommand LoadParamValueFile
         {
-            get { return loadParamFile; }
+            get { return loadParamValueFile; }
         }
 
         public static RoutedUICommand SaveParamFile
